@@ -4,6 +4,7 @@ using System.Net;
 using System.Text;
 using System.Web.Script.Serialization;
 using System.Collections.Generic;
+using AtlasPlatform;
 
 namespace DriveClearProWpf
 {

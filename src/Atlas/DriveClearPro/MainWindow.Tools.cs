@@ -209,7 +209,7 @@ public partial class MainWindow
             SelectOnly(done[0].Selected);
             resultsGrid.UpdateLayout();
             var filteredL = FilterTempJunkScanItems(done);
-            var totalRootL = filteredL.Where(i => string.Equals(i.Kind, "Folder", StringComparison.OrdinalIgnoreCase) && PathInside(@"C:\", i.FullPath)).Sum(i => i.Size);
+            var totalRootL = filteredL.Where(i => string.Equals(i.Kind, "Folder", StringComparison.OrdinalIgnoreCase) && PathInside(@"C:\", i.Path)).Sum(i => i.SizeBytes);
             var breakdownL = LargeScanBreakdown(filteredL);
             resultSummaryTb.Text = T(
                 $"{filteredL.Count} large files/folders on C  \u2022  C:\\ total: {FmtBytes(totalRootL)}  \u2022  All OUTSIDE {HealthyWindowsMinFreeText()} stay in clean-mode  \u2022  {breakdownL}",

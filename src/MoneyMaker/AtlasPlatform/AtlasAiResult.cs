@@ -1,9 +1,10 @@
 namespace AtlasPlatform
 {
-    public struct AiChatReply
+    public struct AtlasAiResult
     {
         public bool Success;
         public string Reply;
+        public int CreditsUsed;
         public int CreditsLeft;
         public string Error;
     }

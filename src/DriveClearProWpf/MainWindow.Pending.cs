@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Windows;
+using System.Windows.Controls;
+using AtlasPlatform;
+
+namespace DriveClearProWpf
+{
+    // Members that the open issues "result grid", "scans", "folders" and "licence and AI" fill.
+    public partial class MainWindow : AtlasApp
+    {
+        ObservableCollection<StorageItem> items = new ObservableCollection<StorageItem>();
+        DataGrid resultsGrid;
+        TextBlock resultSummaryTb;
+        TextBox _oldPathBox, _oldMonthsBox, _oldSizeBox;
+        const int MaxJunkResults = 1000;
+        DataGrid BuildDarkGrid() { return new DataGrid { ItemsSource = items }; }
+        StorageItem MakeItem(string kind, string path, long size, DateTime modified, bool selected) { return new StorageItem { Kind = kind, Path = path, SizeBytes = size, Modified = modified }; }
+        bool IsProtected(string path) { return false; }
+        StorageItem CurrentItem() { return null; }
+        void SelectOnly(bool on) { }
+        void UpdateSummary() { }
+        void RestorePageResults(string page, string mode, string root) { }
+        void OpenSelected() { }
+        void RecycleSelected() { }
+        void DeleteSelected() { }
+        void ExportReport() { }
+
+        TextBox daysBox, sizeBox;
+        CheckBox chkUserTemp, chkThumb, chkCrash, chkLogs;
+        void StartJunkScan() { }
+        void StartDashboardJunkScan() { }
+        List<StorageItem> CollectLargeScanItems(string root, long minFile, long minFolder, int max) { return new List<StorageItem>(); }
+        List<StorageItem> FilterTempJunkScanItems(List<StorageItem> rows) { return rows; }
+        static bool PathInside(string root, string path) { return false; }
+        string LargeScanBreakdown(List<StorageItem> rows) { return ""; }
+        string HealthyWindowsMinFreeText() { return ""; }
+        double WindowsFloorPercentPageLaunch() { return 0; }
+        void StartDashboardLargeFiles() { }
+        void StartAppCacheScan() { }
+        void CleanSafeAppCache() { }
+
+        void StartFolderUsage(string root, string mode, bool reset) { }
+        void ContinueFolderUsage() { }
+        void StartAnalyzeSelected() { }
+        void GoBack() { }
+        void StartUserFolders() { }
+        IEnumerable<string> UserRoots() { return new string[0]; }
+        StorageItem FolderItem(string path, int maxFiles) { return null; }
+        void StartDashboardFolderAnalysis() { }
+
+        string _atlasKey = "";
+        AtlasValidateResult _atlasResult;
+        void LoadAtlasKey() { }
+        void SaveAtlasKey() { }
+        void RefreshLicense() { }
+        LicenseInfo GetLicense() { return new LicenseInfo(); }
+        bool RequirePro() { return false; }
+        bool HasLiveAiLicense() { return false; }
+        bool CanUseAiAdvisor() { return false; }
+        void OpenAiAdvisor() { }
+        string GetActionsContext() { return ""; }
+    }
+
+    public class LicenseInfo
+    {
+        public bool IsPro { get { return false; } }
+    }
+
+    public static class LicenseService
+    {
+        public static string AtlasKeyPath { get { return ""; } }
+        public static string MachineId() { return ""; }
+        public static LicenseInfo ValidateKey(string key) { return null; }
+        public static void SaveKey(string key) { }
+    }
+}
