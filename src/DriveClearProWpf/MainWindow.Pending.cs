@@ -1,39 +1,20 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using AtlasPlatform;
 
 namespace DriveClearProWpf
 {
-    // Members that the open issues "result grid", "scans", "folders" and "licence and AI" fill.
+    // Members that the open issues "scans", "folders" and "licence and AI" fill.
     public partial class MainWindow : AtlasApp
     {
-        ObservableCollection<StorageItem> items = new ObservableCollection<StorageItem>();
-        DataGrid resultsGrid;
-        TextBlock resultSummaryTb;
-        TextBox _oldPathBox, _oldMonthsBox, _oldSizeBox;
-        const int MaxJunkResults = 1000;
-        DataGrid BuildDarkGrid() { return new DataGrid { ItemsSource = items }; }
-        StorageItem MakeItem(string kind, string path, long size, DateTime modified, bool selected) { return new StorageItem { Kind = kind, Path = path, SizeBytes = size, Modified = modified }; }
-        bool IsProtected(string path) { return false; }
-        StorageItem CurrentItem() { return null; }
-        void SelectOnly(bool on) { }
-        void UpdateSummary() { }
-        void RestorePageResults(string page, string mode, string root) { }
-        void OpenSelected() { }
-        void RecycleSelected() { }
-        void DeleteSelected() { }
-        void ExportReport() { }
-
         TextBox daysBox, sizeBox;
         CheckBox chkUserTemp, chkThumb, chkCrash, chkLogs;
         void StartJunkScan() { }
         void StartDashboardJunkScan() { }
         List<StorageItem> CollectLargeScanItems(string root, long minFile, long minFolder, int max) { return new List<StorageItem>(); }
         List<StorageItem> FilterTempJunkScanItems(List<StorageItem> rows) { return rows; }
-        static bool PathInside(string root, string path) { return false; }
         string LargeScanBreakdown(List<StorageItem> rows) { return ""; }
         string HealthyWindowsMinFreeText() { return ""; }
         double WindowsFloorPercentPageLaunch() { return 0; }

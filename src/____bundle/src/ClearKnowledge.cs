@@ -381,7 +381,7 @@ namespace DriveClearProWpf
             return total;
         }
         // true when path equals root or lives underneath it
-        static bool Under(string path, string root)
+        internal static bool Under(string path, string root)
         {
             if (string.IsNullOrEmpty(path) || string.IsNullOrEmpty(root)) return false;
             string pt = path.TrimEnd('\\'), rt = root.TrimEnd('\\');
