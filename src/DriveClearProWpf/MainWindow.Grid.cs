@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -189,7 +188,7 @@ namespace DriveClearProWpf
             if (MessageBox.Show(ask, "ATLAS Clear™", MessageBoxButton.YesNo, MessageBoxImage.Warning) != MessageBoxResult.Yes) return;
 
             SetBusy(true, recycle ? T("Moving to the Recycle Bin...", "กำลังย้ายลงถังขยะ...") : T("Deleting...", "กำลังลบ..."));
-            var th = new Thread(() =>
+            RunInBackground(recycle ? "ATLAS Clear Recycle" : "ATLAS Clear Delete", () =>
             {
                 var done = new List<StorageItem>();
                 long freed = 0;
@@ -214,9 +213,6 @@ namespace DriveClearProWpf
                     _dashCache = null;
                 }));
             });
-            th.IsBackground = true;
-            th.Name = recycle ? "ATLAS Clear Recycle" : "ATLAS Clear Delete";
-            th.Start();
         }
 
         static bool DeleteForever(string path)

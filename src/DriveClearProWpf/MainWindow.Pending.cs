@@ -6,22 +6,9 @@ using AtlasPlatform;
 
 namespace DriveClearProWpf
 {
-    // Members that the open issues "scans", "folders" and "licence and AI" fill.
+    // Members that the open issues "folders" and "licence and AI" fill.
     public partial class MainWindow : AtlasApp
     {
-        TextBox daysBox, sizeBox;
-        CheckBox chkUserTemp, chkThumb, chkCrash, chkLogs;
-        void StartJunkScan() { }
-        void StartDashboardJunkScan() { }
-        List<StorageItem> CollectLargeScanItems(string root, long minFile, long minFolder, int max) { return new List<StorageItem>(); }
-        List<StorageItem> FilterTempJunkScanItems(List<StorageItem> rows) { return rows; }
-        string LargeScanBreakdown(List<StorageItem> rows) { return ""; }
-        string HealthyWindowsMinFreeText() { return ""; }
-        double WindowsFloorPercentPageLaunch() { return 0; }
-        void StartDashboardLargeFiles() { }
-        void StartAppCacheScan() { }
-        void CleanSafeAppCache() { }
-
         void StartFolderUsage(string root, string mode, bool reset) { }
         void ContinueFolderUsage() { }
         void StartAnalyzeSelected() { }

@@ -195,17 +195,17 @@ public partial class MainWindow
         var btnExport = RoundedBtn(T("Export CSV", "\u0e2a\u0e48\u0e07\u0e2d\u0e2d\u0e01 CSV"), "#1e3a5f", "#f1f5f9");
         btnFind.Click += async (_, _) =>
         {
-            const long minFile = 100L * 1024 * 1024;
+            long minFile = (long.TryParse(sizeBox.Text.Trim(), out var mb) && mb > 0 ? mb : 500) * 1024 * 1024;
             const long minFolder = 512L * 1024 * 1024;
             var done = await RunBusyAsync(T("Finding largest files and folders on C...", "\u0e01\u0e33\u0e25\u0e31\u0e07\u0e2b\u0e32\u0e44\u0e1f\u0e25\u0e4c\u0e41\u0e25\u0e30\u0e42\u0e1f\u0e25\u0e40\u0e14\u0e2d\u0e23\u0e4c\u0e17\u0e35\u0e48\u0e43\u0e2b\u0e0d\u0e48\u0e42\u0e15\u0e43\u0e19 C..."),
                 () => CollectLargeScanItems(@"C:\", minFile, minFolder, 300));
             if (done.Count == 0)
             {
-                resultsGrid.ItemsSource = null;
+                items.Clear();
                 resultSummaryTb.Text = T("No large files found on C.", "\u0e14\u0e39\u0e44\u0e21\u0e48\u0e21\u0e35\u0e44\u0e1f\u0e25\u0e4c\u0e41\u0e25\u0e30\u0e42\u0e1f\u0e25\u0e40\u0e14\u0e2d\u0e23\u0e4c\u0e1e\u0e34\u0e40\u0e28\u0e29\u0e43\u0e19\u0e44\u0e14\u0e23\u0e1f\u0e4c C");
                 return;
             }
-            resultsGrid.ItemsSource = done;
+            items.Clear(); foreach (var i in done) items.Add(i);
             SelectOnly(done[0].Selected);
             resultsGrid.UpdateLayout();
             var filteredL = FilterTempJunkScanItems(done);
@@ -224,6 +224,7 @@ public partial class MainWindow
         btnMove.Click += (_, _) => MoveSelectedToOtherDrive();
         btnExport.Click += (_, _) => ExportReport();
         btnRow.Children.Add(btnFind);
+        _largeFindBtn = btnFind;
         btnRow.Children.Add(btnAppCache);
         btnRow.Children.Add(btnOpen);
         btnRow.Children.Add(btnRecycle);
