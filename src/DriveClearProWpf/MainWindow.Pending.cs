@@ -6,18 +6,9 @@ using AtlasPlatform;
 
 namespace DriveClearProWpf
 {
-    // Members that the open issues "folders" and "licence and AI" fill.
+    // Members that the open issues "licence and AI" fill.
     public partial class MainWindow : AtlasApp
     {
-        void StartFolderUsage(string root, string mode, bool reset) { }
-        void ContinueFolderUsage() { }
-        void StartAnalyzeSelected() { }
-        void GoBack() { }
-        void StartUserFolders() { }
-        IEnumerable<string> UserRoots() { return new string[0]; }
-        StorageItem FolderItem(string path, int maxFiles) { return null; }
-        void StartDashboardFolderAnalysis() { }
-
         string _atlasKey = "";
         AtlasValidateResult _atlasResult;
         void LoadAtlasKey() { }
