@@ -10,7 +10,7 @@ namespace DriveClearProWpf
 {
     public static class AtlasApiService
     {
-        private const string BaseUrl        = "https://licensing.example";
+        private static string BaseUrl => (Environment.GetEnvironmentVariable("ATLAS_API_URL") ?? "https://licensing.example").TrimEnd('/');
         public const string ProductId      = "driveclear-pro";
         public const string AppVersion      = "2.2.3";
 
