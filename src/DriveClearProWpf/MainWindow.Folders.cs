@@ -47,22 +47,7 @@ namespace DriveClearProWpf
                     var it = FolderItem(d, cap);
                     if (it != null) rows.Add(it);
                 }
-                if (!user)
-                {
-                    try
-                    {
-                        foreach (var f in Directory.GetFiles(root))
-                        {
-                            try
-                            {
-                                var fi = new FileInfo(f);
-                                if (fi.Length >= FolderLargeFileBytes) rows.Add(MakeItem("File", f, fi.Length, fi.LastWriteTime, false));
-                            }
-                            catch { }
-                        }
-                    }
-                    catch { }
-                }
+                if (!user) rows.AddRange(LargeFilesIn(root, FolderLargeFileBytes));
                 rows = rows.OrderByDescending(i => i.SizeBytes).ToList();
                 long total = rows.Sum(i => i.SizeBytes);
                 int folders = rows.Count(i => i.Kind == "Folder");
@@ -80,7 +65,7 @@ namespace DriveClearProWpf
         void ContinueFolderUsage()
         {
             if (_busyOperation) return;
-            _folderCap *= 4;
+            _folderCap = (int)Math.Min(int.MaxValue, _folderCap * 4L);
             string root = _pageRoot == "" && _pageMode != "UserFolders" ? "C:\\" : _pageRoot;
             MeasureFolders(root, _pageMode);
         }
@@ -139,9 +124,7 @@ namespace DriveClearProWpf
             int count = 0;
             ForEachFile(path, "*", fi => { size += fi.Length; return ++count < maxFiles; });
             if (size == 0) return null;
-            DateTime mod = DateTime.Now;
-            try { mod = Directory.GetLastWriteTime(path); } catch { }
-            var it = MakeItem("Folder", path, size, mod, false);
+            var it = FolderRow("Folder", path, size);
             if (count >= maxFiles)
                 it.What = T("Only the first ", "นับเพียง ") + count.ToString("N0") + T(" files counted, Scan More counts the rest · ", " ไฟล์แรก กด กวาดต่อ เพื่อนับส่วนที่เหลือ · ") + it.What;
             return it;

@@ -51,6 +51,34 @@ namespace DriveClearProWpf
             }
         }
 
+        // Rows for the files directly in dir of at least minBytes.
+        List<StorageItem> LargeFilesIn(string dir, long minBytes)
+        {
+            var rows = new List<StorageItem>();
+            try
+            {
+                foreach (var f in Directory.GetFiles(dir))
+                {
+                    try
+                    {
+                        var fi = new FileInfo(f);
+                        if (fi.Length >= minBytes) rows.Add(MakeItem("File", f, fi.Length, fi.LastWriteTime, false));
+                    }
+                    catch { }
+                }
+            }
+            catch { }
+            return rows;
+        }
+
+        // A row for a whole folder, dated by the folder's last write.
+        StorageItem FolderRow(string kind, string path, long size)
+        {
+            DateTime mod = DateTime.Now;
+            try { mod = Directory.GetLastWriteTime(path); } catch { }
+            return MakeItem(kind, path, size, mod, false);
+        }
+
         // Shows a finished scan's rows on the current page and remembers the result for the dashboard and the AI.
         void ShowScanRows(List<StorageItem> rows, string summary, string memoryKey, string memoryValue)
         {
@@ -132,23 +160,20 @@ namespace DriveClearProWpf
 
         List<StorageItem> CollectLargeScanItems(string root, long minFile, long minFolder, int max)
         {
-            var rows = new List<StorageItem>();
-            Func<FileInfo, bool> keepLarge = fi =>
-            {
-                if (fi.Length >= minFile) rows.Add(MakeItem("File", fi.FullName, fi.Length, fi.LastWriteTime, false));
-                return true;
-            };
-            try { foreach (var f in Directory.GetFiles(root)) { try { keepLarge(new FileInfo(f)); } catch { } } } catch { }
+            var rows = LargeFilesIn(root, minFile);
             string[] dirs = new string[0];
             try { dirs = Directory.GetDirectories(root); } catch { }
             foreach (var d in dirs)
             {
                 if (IsProtected(d)) continue;
                 long size = 0;
-                ForEachFile(d, "*", fi => { size += fi.Length; return keepLarge(fi); });
-                DateTime mod = DateTime.Now;
-                try { mod = Directory.GetLastWriteTime(d); } catch { }
-                if (size >= minFolder) rows.Add(MakeItem("Folder", d, size, mod, false));
+                ForEachFile(d, "*", fi =>
+                {
+                    size += fi.Length;
+                    if (fi.Length >= minFile) rows.Add(MakeItem("File", fi.FullName, fi.Length, fi.LastWriteTime, false));
+                    return true;
+                });
+                if (size >= minFolder) rows.Add(FolderRow("Folder", d, size));
             }
             var top = rows.OrderByDescending(i => i.SizeBytes).Take(max).ToList();
             try
@@ -220,9 +245,7 @@ namespace DriveClearProWpf
                         {
                             long size = ClearKnowledge.MeasureSize(p);
                             if (size <= 0) continue;
-                            DateTime mod = DateTime.Now;
-                            try { mod = Directory.GetLastWriteTime(p); } catch { }
-                            var si = MakeItem("AppCache", p, size, mod, false);
+                            var si = FolderRow("AppCache", p, size);
                             si.Selected = si.Risk == 0;
                             rows.Add(si);
                         }
