@@ -14,7 +14,7 @@ namespace DriveClearProWpf
     {
         TextBlock LinkText(string text, string color, Action onClick)
         {
-            var tb = new TextBlock { Text = text, Foreground = B(color), FontSize = 11, FontWeight = FontWeights.SemiBold, Cursor = Cursors.Hand };
+            var tb = new TextBlock { Text = text, Foreground = BD(color), FontSize = 11, FontWeight = FontWeights.SemiBold, Cursor = Cursors.Hand };
             if (onClick != null) tb.MouseLeftButtonUp += delegate { onClick(); };
             return tb;
         }
@@ -22,7 +22,7 @@ namespace DriveClearProWpf
         void AtlasHeroMetric(Grid g, int row, int col, string icon, string title, string value, string link, string color, out TextBlock valueTb, Action onClick)
         {
             var sp = new StackPanel { Margin = new Thickness(8, 4, 8, 4), VerticalAlignment = VerticalAlignment.Center };
-            sp.Children.Add(new TextBlock { Text = (icon + " " + title).Trim(), Foreground = TxSub(), FontSize = 11 });
+            sp.Children.Add(new TextBlock { Text = (icon + " " + title).Trim(), Foreground = B("#94a3b8"), FontSize = 11 });
             valueTb = new TextBlock { Text = value, Foreground = Wx(), FontSize = 14, FontWeight = FontWeights.Bold, TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 3, 0, 3) };
             sp.Children.Add(valueTb);
             sp.Children.Add(LinkText(link, color, onClick));
@@ -44,7 +44,7 @@ namespace DriveClearProWpf
             var sp = new StackPanel();
             sp.Children.Add(new TextBlock { Text = (icon + " " + title).Trim(), Foreground = TxMain(), FontSize = 13, FontWeight = FontWeights.Bold });
             sp.Children.Add(new TextBlock { Text = sub, Foreground = TxSub(), FontSize = 10, TextTrimming = TextTrimming.CharacterEllipsis });
-            valueTb = new TextBlock { Text = value, Foreground = B(color), FontSize = 14, FontWeight = FontWeights.Bold, Margin = new Thickness(0, 5, 0, 3), TextTrimming = TextTrimming.CharacterEllipsis };
+            valueTb = new TextBlock { Text = value, Foreground = BD(color), FontSize = 14, FontWeight = FontWeights.Bold, Margin = new Thickness(0, 5, 0, 3), TextTrimming = TextTrimming.CharacterEllipsis };
             sp.Children.Add(valueTb);
             sp.Children.Add(LinkText(link, color, onClick));
             Grid.SetColumn(sp, 1);
@@ -60,7 +60,7 @@ namespace DriveClearProWpf
         {
             var content = new StackPanel { Margin = new Thickness(14, 4, 12, 4) };
             content.Children.Add(new TextBlock { Text = title, Foreground = Wx(), FontSize = 12, FontWeight = FontWeights.Bold });
-            content.Children.Add(new TextBlock { Text = sub, Foreground = TxSub(), FontSize = 10 });
+            content.Children.Add(new TextBlock { Text = sub, Foreground = B("#94a3b8"), FontSize = 10 });
             var btn = new Button
             {
                 Content = content, Height = 42, Margin = new Thickness(0, 0, 0, 5), Background = B("#1a2535"), BorderBrush = B("#263244"),
@@ -84,7 +84,7 @@ namespace DriveClearProWpf
             var g = new Grid { Margin = new Thickness(0, 0, 0, 8) };
             g.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
             g.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
-            g.Children.Add(new TextBlock { Text = title, Foreground = Wx(), FontSize = 13, FontWeight = FontWeights.Bold });
+            g.Children.Add(new TextBlock { Text = title, Foreground = TxMain(), FontSize = 13, FontWeight = FontWeights.Bold });
             var l = LinkText(link, "#38bdf8", onClick);
             Grid.SetColumn(l, 1);
             g.Children.Add(l);
@@ -94,7 +94,7 @@ namespace DriveClearProWpf
 
         TextBlock DLbl(string text, double width)
         {
-            return new TextBlock { Text = text, Width = width, Foreground = TxSub(), FontSize = 12, VerticalAlignment = VerticalAlignment.Center };
+            return new TextBlock { Text = text, Width = width, Foreground = B("#94a3b8"), FontSize = 12, VerticalAlignment = VerticalAlignment.Center };
         }
 
         TextBox DTxt(string text, double width)
@@ -108,7 +108,7 @@ namespace DriveClearProWpf
 
         CheckBox DChk(string text, bool on)
         {
-            return new CheckBox { Content = text, IsChecked = on, Foreground = TxMain(), FontSize = 12, Margin = new Thickness(0, 0, 14, 0), VerticalAlignment = VerticalAlignment.Center };
+            return new CheckBox { Content = text, IsChecked = on, Foreground = B("#e2e8f0"), FontSize = 12, Margin = new Thickness(0, 0, 14, 0), VerticalAlignment = VerticalAlignment.Center };
         }
 
         // A card that points to a companion ATLAS app: opens it where it is installed, else its download page.

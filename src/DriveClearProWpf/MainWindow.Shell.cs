@@ -89,11 +89,12 @@ namespace DriveClearProWpf
             root.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
 
             var side = new DockPanel();
-            root.Children.Add(new Border { Background = BgCard(), BorderBrush = BgBdr(), BorderThickness = new Thickness(0, 0, 1, 0), Child = side });
+            // The sidebar stays dark in both themes: its drive rows are drawn for a dark fill.
+            root.Children.Add(new Border { Background = B("#111827"), BorderBrush = BgBdr(), BorderThickness = new Thickness(0, 0, 1, 0), Child = side });
 
             var logo = new StackPanel { Margin = new Thickness(20, 20, 20, 16) };
             logo.Children.Add(new TextBlock { Text = "ATLAS Clear™", Foreground = Wx(), FontSize = 20, FontWeight = FontWeights.Bold });
-            logo.Children.Add(new TextBlock { Text = "v" + AtlasApiService.AppVersion + " · DriveClear Pro", Foreground = TxSub(), FontSize = 11 });
+            logo.Children.Add(new TextBlock { Text = "v" + AtlasApiService.AppVersion + " · DriveClear Pro", Foreground = B("#94a3b8"), FontSize = 11 });
             DockPanel.SetDock(logo, Dock.Top);
             side.Children.Add(logo);
 
@@ -126,7 +127,7 @@ namespace DriveClearProWpf
                 {
                     CornerRadius = new CornerRadius(8), Padding = new Thickness(12, 8, 12, 8), Margin = new Thickness(0, 0, 0, 2),
                     Cursor = Cursors.Hand, Background = Brushes.Transparent,
-                    Child = new TextBlock { Text = T(p[1], p[2]), Foreground = TxMain(), FontSize = 13 }
+                    Child = new TextBlock { Text = T(p[1], p[2]), Foreground = B("#e2e8f0"), FontSize = 13 }
                 };
                 item.MouseLeftButtonUp += delegate { NavigateTo(page); };
                 _navItems[page] = item;
@@ -141,7 +142,7 @@ namespace DriveClearProWpf
             var header = new Grid();
             header.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
             header.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
-            _headerTitleTb = new TextBlock { Foreground = Wx(), FontSize = 18, FontWeight = FontWeights.Bold, VerticalAlignment = VerticalAlignment.Center };
+            _headerTitleTb = new TextBlock { Foreground = TxMain(), FontSize = 18, FontWeight = FontWeights.Bold, VerticalAlignment = VerticalAlignment.Center };
             _topStatusTb = new TextBlock { Foreground = TxSub(), FontSize = 12, VerticalAlignment = VerticalAlignment.Center, MaxWidth = 620, TextTrimming = TextTrimming.CharacterEllipsis };
             Grid.SetColumn(_topStatusTb, 1);
             header.Children.Add(_headerTitleTb);
@@ -208,7 +209,7 @@ namespace DriveClearProWpf
         {
             if (_topStatusTb == null) return;
             _topStatusTb.Text = msg;
-            _topStatusTb.Foreground = ok ? B("#22c55e") : B("#f59e0b");
+            _topStatusTb.Foreground = ok ? BD("#22c55e") : BD("#f59e0b");
         }
 
         void SetBottomStatus(string msg)
@@ -220,7 +221,7 @@ namespace DriveClearProWpf
 
         void AttachBusyOverlay(Panel root)
         {
-            _busyTb = new TextBlock { Foreground = Wx(), FontSize = 14, FontWeight = FontWeights.SemiBold, TextWrapping = TextWrapping.Wrap, TextAlignment = TextAlignment.Center, MaxWidth = 480 };
+            _busyTb = new TextBlock { Foreground = TxMain(), FontSize = 14, FontWeight = FontWeights.SemiBold, TextWrapping = TextWrapping.Wrap, TextAlignment = TextAlignment.Center, MaxWidth = 480 };
             var box = new StackPanel();
             box.Children.Add(new ProgressBar { IsIndeterminate = true, Height = 4, Width = 260, Margin = new Thickness(0, 0, 0, 14) });
             box.Children.Add(_busyTb);

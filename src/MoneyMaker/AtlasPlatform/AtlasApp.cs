@@ -58,7 +58,8 @@ namespace AtlasPlatform
             return (v / 1024).ToString("0.#") + " TB";
         }
 
-        public static Brush Wx() { return B(_isDark ? "#f8fafc" : "#0f172a"); }
+        // Light text of the fixed dark cards and fills: the same in both themes.
+        public static Brush Wx() { return B("#f8fafc"); }
         public static Brush TxMain() { return B(_isDark ? "#e2e8f0" : "#1e293b"); }
         public static Brush TxSub() { return B(_isDark ? "#94a3b8" : "#475569"); }
         public static Brush BgCard() { return B(_isDark ? "#111827" : "#ffffff"); }
@@ -112,7 +113,7 @@ namespace AtlasPlatform
         {
             return new TextBlock
             {
-                Text = text, Foreground = Wx(), FontSize = 22, FontWeight = FontWeights.Bold,
+                Text = text, Foreground = TxMain(), FontSize = 22, FontWeight = FontWeights.Bold,
                 Margin = new Thickness(0, 0, 0, 14)
             };
         }
