@@ -49,7 +49,7 @@ namespace DriveClearProWpf
                 }
                 if (!user) rows.AddRange(LargeFilesIn(root, FolderLargeFileBytes));
                 rows = rows.OrderByDescending(i => i.SizeBytes).ToList();
-                long total = rows.Sum(i => i.SizeBytes);
+                long total = rows.Where(i => !rows.Any(o => o != i && PathInside(o.Path, i.Path))).Sum(i => i.SizeBytes);
                 int folders = rows.Count(i => i.Kind == "Folder");
 
                 Dispatcher.BeginInvoke(new Action(() =>

@@ -38,17 +38,19 @@ namespace DriveClearProWpf
         [DllImport("shell32.dll", CharSet = CharSet.Unicode)]
         static extern int SHFileOperation(ref SHFILEOPSTRUCT lpFileOp);
 
-        // To the Recycle Bin with no Windows dialog: an item in use or needing admin just fails.
+        // To the Recycle Bin with no Windows dialog: an item in use or needing admin just fails. Only an item the
+        // bin cannot take (too large, or the drive's bin is off) makes Windows ask before deleting it for good;
+        // a "No" there counts as failed.
         static bool SendToRecycleBin(string path)
         {
             const uint FO_DELETE = 3;
-            const ushort FOF_SILENT = 0x4, FOF_NOCONFIRMATION = 0x10, FOF_ALLOWUNDO = 0x40, FOF_NOERRORUI = 0x400;
+            const ushort FOF_SILENT = 0x4, FOF_NOCONFIRMATION = 0x10, FOF_ALLOWUNDO = 0x40, FOF_NOERRORUI = 0x400, FOF_WANTNUKEWARNING = 0x4000;
             try
             {
                 var op = new SHFILEOPSTRUCT
                 {
                     wFunc = FO_DELETE, pFrom = path + "\0",
-                    fFlags = FOF_SILENT | FOF_NOCONFIRMATION | FOF_ALLOWUNDO | FOF_NOERRORUI
+                    fFlags = FOF_SILENT | FOF_NOCONFIRMATION | FOF_ALLOWUNDO | FOF_NOERRORUI | FOF_WANTNUKEWARNING
                 };
                 return SHFileOperation(ref op) == 0 && !op.fAnyOperationsAborted && !File.Exists(path) && !Directory.Exists(path);
             }

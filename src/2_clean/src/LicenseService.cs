@@ -20,10 +20,10 @@ namespace DriveClearProWpf
     public static class LicenseService
     {
         const string PublicKeyXml = "<RSAKeyValue><Modulus>"
-            + "Z0G0pqXv1xDMjryKgVCWqRNhbwVh4Q5r2Zdg+6qlVMjtK1PXybNJa6huOtq7x93WkccSuA+lVfWI/xR90kbvbkhoqgTERFDkUtCvgkw0Bl9p"
-            + "wP4FLYlkKZkCECA26DhprMhNix3qkGnlvz65UqGPyWMtywPXEQhLtMg7Q1I4AgZhGc1t9P5+owt/+MEGDvPqak3P8jKGZ0PC9dS2XP8ePfob"
-            + "C+t3VP1AONE+l36Wem/HR3Q79ZS9eYVzj/EuO87jCUfQ4xX5X05P0CYaLLm8PTY4EpKLu6cbx6TyEfIuP40d54Ds1S43f2Of7FcmSbvYJ3Eo"
-            + "/QqCLv2q4Hgm7Q8CIQ==</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>";
+            + "kZVNswct/m0TnjhEn97eFgbkb9yyjf3qVa14fa3BxGBQUf4wE2+/9Hn0nknpLWZmgnnpFwojDz3WVXtl/CWczEQ9yO8SxycMgWgW/0FL9jyl"
+            + "/mYEVBoxxYZOiydxAYmbZL1pE5MGjWBmNPT+4uEbcPQAhe5EGAOp6x5SLCUnq3gTaY4rIYDmm7a7SHYW5y2XASbS8TCjRAapbFfYF/8ySbk4"
+            + "PFWSTe7TSoetUYlhloZWgtu6qgq2JskqC3syUBfc0sbyvAGGMnyTHC8bKjAGunmShrJsozl133dAn48FUfYPVdWlA/qL6A4qZQ4Sj7iuiZMZ"
+            + "eA32mtq+HoepnsSQxw==</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>";
 
         static readonly string Dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "DriveClearPro");
         static string KeyPath { get { return Path.Combine(Dir, "license.key"); } }
