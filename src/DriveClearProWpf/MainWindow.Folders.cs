@@ -32,6 +32,7 @@ namespace DriveClearProWpf
         {
             _pageMode = mode;
             _pageRoot = root;
+            var job = JobPage();
             int cap = _folderCap;
             bool user = mode == "UserFolders";
             string where = user ? T("User folders", "โฟลเดอร์ผู้ใช้") : root;
@@ -55,7 +56,7 @@ namespace DriveClearProWpf
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
                     string found = where + " · " + folders + T(" folders · ", " โฟลเดอร์ · ") + FmtBytes(total);
-                    ShowScanRows(rows, found + T(" · counted up to ", " · นับสูงสุด ") + cap.ToString("N0")
+                    ShowScanRows(job, rows, found + T(" · counted up to ", " · นับสูงสุด ") + cap.ToString("N0")
                                      + T(" files per folder, Scan More counts deeper", " ไฟล์ต่อโฟลเดอร์ กด กวาดต่อ เพื่อนับลึกขึ้น"),
                                  "lastFolderScan", found);
                 }));

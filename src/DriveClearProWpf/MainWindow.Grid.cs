@@ -144,6 +144,21 @@ namespace DriveClearProWpf
                 resultSummaryTb.Text = T("Last results: ", "ผลครั้งล่าสุด: ") + items.Count + T(" item(s) · ", " รายการ · ") + FmtBytes(items.Sum(i => i.SizeBytes));
         }
 
+        // The page a job on a worker thread starts on, with that page's mode and root.
+        Tuple<string, string, string> JobPage()
+        {
+            return Tuple.Create(_currentPage, _pageMode, _pageRoot);
+        }
+
+        // True when the job's page is on screen (its mode and root become current again); otherwise the job's
+        // rows, mode and root are kept for its page, shown by RestorePageResults, and the page on screen is left alone.
+        bool OnJobPage(Tuple<string, string, string> job, List<StorageItem> rows)
+        {
+            if (job.Item1 == _currentPage) { _pageMode = job.Item2; _pageRoot = job.Item3; return true; }
+            _pageResults[job.Item1] = Tuple.Create(rows, job.Item2, job.Item3);
+            return false;
+        }
+
         void OpenSelected()
         {
             var it = CurrentItem() ?? items.FirstOrDefault(i => i.Selected);
@@ -187,6 +202,8 @@ namespace DriveClearProWpf
                          + "\n\n" + rows.Count + T(" item(s) · ", " รายการ · ") + FmtBytes(rows.Sum(i => i.SizeBytes));
             if (MessageBox.Show(ask, "ATLAS Clear™", MessageBoxButton.YesNo, MessageBoxImage.Warning) != MessageBoxResult.Yes) return;
 
+            var job = JobPage();
+            var pageRows = items.ToList();
             SetBusy(true, recycle ? T("Moving to the Recycle Bin...", "กำลังย้ายลงถังขยะ...") : T("Deleting...", "กำลังลบ..."));
             RunInBackground(recycle ? "ATLAS Clear Recycle" : "ATLAS Clear Delete", () =>
             {
@@ -201,13 +218,17 @@ namespace DriveClearProWpf
                 int failed = rows.Count - done.Count;
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    foreach (var it in done) items.Remove(it);
+                    bool here = OnJobPage(job, pageRows.Except(done).ToList());
+                    if (here)
+                    {
+                        foreach (var it in done) items.Remove(it);
+                        UpdateSummary();
+                    }
                     SetBusy(false, "");
-                    UpdateSummary();
                     string sum = (recycle ? T("Moved to Recycle Bin: ", "ย้ายลงถังขยะแล้ว: ") : T("Deleted: ", "ลบแล้ว: ")) + done.Count
                                  + T(" item(s) · freed ", " รายการ · คืนพื้นที่ ") + FmtBytes(freed)
                                  + (failed > 0 ? T(" · failed ", " · ไม่สำเร็จ ") + failed + T(" (in use or needs admin)", " (ถูกใช้งานอยู่หรือต้องใช้สิทธิ์แอดมิน)") : "");
-                    if (resultSummaryTb != null) resultSummaryTb.Text = sum;
+                    if (here && resultSummaryTb != null) resultSummaryTb.Text = sum;
                     SetTopStatus(sum, failed == 0);
                     SetBottomStatus(sum);
                     _dashCache = null;

@@ -79,15 +79,21 @@ namespace DriveClearProWpf
             return MakeItem(kind, path, size, mod, false);
         }
 
-        // Shows a finished scan's rows on the current page and remembers the result for the dashboard and the AI.
-        void ShowScanRows(List<StorageItem> rows, string summary, string memoryKey, string memoryValue)
+        // Shows a finished scan's rows on the page it started on (or keeps them for that page) and remembers
+        // the result for the dashboard and the AI.
+        void ShowScanRows(Tuple<string, string, string> job, List<StorageItem> rows, string summary, string memoryKey, string memoryValue)
         {
-            items.Clear();
-            foreach (var it in rows) items.Add(it);
+            bool here = OnJobPage(job, rows);
+            if (here)
+            {
+                items.Clear();
+                foreach (var it in rows) items.Add(it);
+                if (resultSummaryTb != null) resultSummaryTb.Text = summary;
+            }
             SetBusy(false, "");
-            if (resultSummaryTb != null) resultSummaryTb.Text = summary;
             SetTopStatus(summary, true);
-            UpdateSummary();
+            if (here) UpdateSummary();
+            else SetBottomStatus(summary);
             _dashCache = null;
             if (memoryKey == null) return;
             try
@@ -113,6 +119,7 @@ namespace DriveClearProWpf
             var targets = ClearKnowledge.Targets().Where(t => ids.Contains(t.Id)).ToList();
             DateTime cutoff = DateTime.Now.AddDays(-days);
 
+            var job = JobPage();
             SetBusy(true, T("Scanning junk files...", "กำลังสแกนไฟล์ขยะ..."));
             items.Clear();
             RunInBackground("ATLAS Clear Junk Scan", () =>
@@ -139,7 +146,7 @@ namespace DriveClearProWpf
                     string summary = T("Scanned ", "สแกน ") + scanned + T(" file(s) · junk ", " ไฟล์ · พบขยะ ") + found.Count + T(" file(s) · ", " ไฟล์ · ") + FmtBytes(total)
                                    + T(" · older than ", " · เก่ากว่า ") + days + T(" day(s)", " วัน")
                                    + (found.Count > top.Count ? T(" · showing the biggest ", " · แสดงเฉพาะ ") + top.Count : "");
-                    ShowScanRows(top, summary, null, null);
+                    ShowScanRows(job, top, summary, null, null);
                     int runs;
                     int.TryParse(AtlasAI.Recall("scanRunCount"), out runs);
                     AtlasAI.Remember("lastScan", DateTime.Now.ToString("yyyy-MM-dd HH:mm"));
@@ -224,6 +231,7 @@ namespace DriveClearProWpf
 
         void StartDashboardLargeFiles()
         {
+            if (_busyOperation) return;
             NavigateTo("LargeFiles");
             _largeFindBtn.RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
         }
@@ -234,6 +242,7 @@ namespace DriveClearProWpf
         {
             if (_busyOperation) return;
             var targets = ClearKnowledge.Targets().Where(t => t.Group == "browser" || t.Group == "app").ToList();
+            var job = JobPage();
             SetBusy(true, T("Finding app caches...", "กำลังค้นหาแคชแอป..."));
             items.Clear();
             RunInBackground("ATLAS Clear App Cache", () =>
@@ -257,7 +266,7 @@ namespace DriveClearProWpf
                 {
                     string summary = T("App cache: ", "แคชแอป: ") + rows.Count + T(" location(s) · ", " ตำแหน่ง · ") + FmtBytes(total)
                                    + T(" · safe to clean (ticked) ", " · ล้างได้ปลอดภัย (ติ๊กไว้) ") + FmtBytes(safe);
-                    ShowScanRows(rows, summary, "lastAppCacheScan", rows.Count + T(" locations · ", " ตำแหน่ง · ") + FmtBytes(total));
+                    ShowScanRows(job, rows, summary, "lastAppCacheScan", rows.Count + T(" locations · ", " ตำแหน่ง · ") + FmtBytes(total));
                 }));
             });
         }
@@ -294,7 +303,7 @@ namespace DriveClearProWpf
                     SetBottomStatus(msg);
                     _dashCache = null;
                     MessageBox.Show(msg, "ATLAS Clear™");
-                    StartAppCacheScan();
+                    if (_currentPage == "LargeFiles") StartAppCacheScan();
                 }));
             });
         }

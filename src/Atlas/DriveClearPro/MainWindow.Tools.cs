@@ -197,11 +197,16 @@ public partial class MainWindow
         {
             long minFile = (long.TryParse(sizeBox.Text.Trim(), out var mb) && mb > 0 ? mb : 500) * 1024 * 1024;
             const long minFolder = 512L * 1024 * 1024;
+            var job = JobPage();
             var done = await RunBusyAsync(T("Finding largest files and folders on C...", "\u0e01\u0e33\u0e25\u0e31\u0e07\u0e2b\u0e32\u0e44\u0e1f\u0e25\u0e4c\u0e41\u0e25\u0e30\u0e42\u0e1f\u0e25\u0e40\u0e14\u0e2d\u0e23\u0e4c\u0e17\u0e35\u0e48\u0e43\u0e2b\u0e0d\u0e48\u0e42\u0e15\u0e43\u0e19 C..."),
                 () => CollectLargeScanItems(@"C:\", minFile, minFolder, 300));
+            _ = RunBusyAsync(T("Reading C: state. Windows safety floor stays safe...", "\u0e2d\u0e48\u0e32\u0e19\u0e2a\u0e16\u0e32\u0e19\u0e30 C: \u0e0a\u0e31\u0e49\u0e19\u0e04\u0e27\u0e32\u0e21\u0e1b\u0e25\u0e2d\u0e14\u0e20\u0e31\u0e22 Windows \u0e22\u0e31\u0e07\u0e44\u0e21\u0e48\u0e2a\u0e31\u0e21\u0e1c\u0e31\u0e2a..."),
+                () => WindowsFloorPercentPageLaunch());
+            if (!OnJobPage(job, done)) return;
             if (done.Count == 0)
             {
                 items.Clear();
+                UpdateSummary();
                 resultSummaryTb.Text = T("No large files found on C.", "\u0e14\u0e39\u0e44\u0e21\u0e48\u0e21\u0e35\u0e44\u0e1f\u0e25\u0e4c\u0e41\u0e25\u0e30\u0e42\u0e1f\u0e25\u0e40\u0e14\u0e2d\u0e23\u0e4c\u0e1e\u0e34\u0e40\u0e28\u0e29\u0e43\u0e19\u0e44\u0e14\u0e23\u0e1f\u0e4c C");
                 return;
             }
@@ -214,8 +219,6 @@ public partial class MainWindow
             resultSummaryTb.Text = T(
                 $"{filteredL.Count} large files/folders on C  \u2022  C:\\ total: {FmtBytes(totalRootL)}  \u2022  All OUTSIDE {HealthyWindowsMinFreeText()} stay in clean-mode  \u2022  {breakdownL}",
                 $"{filteredL.Count} \u0e1e\u0e1a\u0e44\u0e1f\u0e25\u0e4c/\u0e42\u0e1f\u0e25\u0e40\u0e14\u0e2d\u0e23\u0e4c\u0e43\u0e2b\u0e0d\u0e48\u0e41\u0e25\u0e30\u0e40\u0e01\u0e48\u0e32\u0e1a\u0e19 C  \u2022  \u0e43\u0e19 C:\\ \u0e23\u0e27\u0e21 {FmtBytes(totalRootL)}  \u2022  \u0e02\u0e49\u0e32\u0e07\u0e19\u0e2d\u0e01\u0e17\u0e31\u0e49\u0e07\u0e2b\u0e21\u0e14 {HealthyWindowsMinFreeText()} \u0e15\u0e33\u0e2d\u0e22\u0e39\u0e48\u0e43\u0e19\u0e42\u0e2b\u0e21\u0e14 \u0e40\u0e04\u0e25\u0e35\u0e22\u0e23\u0e4c\u0e40\u0e15\u0e47\u0e21  \u2022  {breakdownL}");
-            _ = RunBusyAsync(T("Reading C: state. Windows safety floor stays safe...", "\u0e2d\u0e48\u0e32\u0e19\u0e2a\u0e16\u0e32\u0e19\u0e30 C: \u0e0a\u0e31\u0e49\u0e19\u0e04\u0e27\u0e32\u0e21\u0e1b\u0e25\u0e2d\u0e14\u0e20\u0e31\u0e22 Windows \u0e22\u0e31\u0e07\u0e44\u0e21\u0e48\u0e2a\u0e31\u0e21\u0e1c\u0e31\u0e2a..."),
-                () => WindowsFloorPercentPageLaunch());
         };
         btnAppCache.Click += (_, _) => StartAppCacheScan();
         btnOpen.Click += (_, _) => OpenSelected();
