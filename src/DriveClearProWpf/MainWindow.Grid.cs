@@ -218,17 +218,16 @@ namespace DriveClearProWpf
                 int failed = rows.Count - done.Count;
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    bool here = OnJobPage(job, pageRows.Except(done).ToList());
-                    if (here)
-                    {
-                        foreach (var it in done) items.Remove(it);
-                        UpdateSummary();
-                    }
-                    SetBusy(false, "");
                     string sum = (recycle ? T("Moved to Recycle Bin: ", "ย้ายลงถังขยะแล้ว: ") : T("Deleted: ", "ลบแล้ว: ")) + done.Count
                                  + T(" item(s) · freed ", " รายการ · คืนพื้นที่ ") + FmtBytes(freed)
                                  + (failed > 0 ? T(" · failed ", " · ไม่สำเร็จ ") + failed + T(" (in use or needs admin)", " (ถูกใช้งานอยู่หรือต้องใช้สิทธิ์แอดมิน)") : "");
-                    if (here && resultSummaryTb != null) resultSummaryTb.Text = sum;
+                    if (OnJobPage(job, pageRows.Except(done).ToList()))
+                    {
+                        foreach (var it in done) items.Remove(it);
+                        UpdateSummary();
+                        if (resultSummaryTb != null) resultSummaryTb.Text = sum;
+                    }
+                    SetBusy(false, "");
                     SetTopStatus(sum, failed == 0);
                     SetBottomStatus(sum);
                     _dashCache = null;

@@ -83,17 +83,16 @@ namespace DriveClearProWpf
         // the result for the dashboard and the AI.
         void ShowScanRows(Tuple<string, string, string> job, List<StorageItem> rows, string summary, string memoryKey, string memoryValue)
         {
-            bool here = OnJobPage(job, rows);
-            if (here)
+            if (OnJobPage(job, rows))
             {
                 items.Clear();
                 foreach (var it in rows) items.Add(it);
                 if (resultSummaryTb != null) resultSummaryTb.Text = summary;
+                UpdateSummary();
             }
+            else SetBottomStatus(summary);
             SetBusy(false, "");
             SetTopStatus(summary, true);
-            if (here) UpdateSummary();
-            else SetBottomStatus(summary);
             _dashCache = null;
             if (memoryKey == null) return;
             try
