@@ -71,6 +71,9 @@ namespace DriveClearProWpf
                 Directory.CreateDirectory(dir);
                 string ps1 = Path.Combine(dir, "atlas-deep-clean.ps1");
                 File.WriteAllText(ps1, scriptText, new UTF8Encoding(true));
+                // keep the script open with writers and deleters shut out until the elevated run has ended, and run it only if it is still ours
+                using FileStream held = new FileStream(ps1, FileMode.Open, FileAccess.Read, FileShare.Read);
+                if (new StreamReader(held, Encoding.UTF8).ReadToEnd() != scriptText) return false;
                 ProcessStartInfo psi = new ProcessStartInfo("powershell.exe", "-NoProfile -ExecutionPolicy Bypass -File \"" + ps1 + "\"")
                 {
                     UseShellExecute = true,
@@ -127,16 +130,19 @@ namespace DriveClearProWpf
                 long freed = 0;
                 foreach (DeepRow r in userSnapshot) { try { freed += CleanOneTarget(r); } catch { } }
                 long freedCopy = freed;
+                bool elevatedRan = false;
+                if (adminRows.Count > 0 || cmdRows.Count > 0)
+                {
+                    string script = BuildElevatedScript(adminRows, cmdRows);
+                    Dispatcher.Invoke(new Action(delegate
+                    {
+                        MessageBox.Show(T("Windows will now ask for administrator permission to finish the remaining items.", "ขั้นตอนต่อไปต้องใช้สิทธิ์แอดมิน Windows จะถามยืนยันก่อนทำงาน"), "ATLAS Clear™");
+                    }));
+                    elevatedRan = RunElevatedScript(script);
+                }
                 Dispatcher.BeginInvoke(new Action(delegate
                 {
                     SetBusy(false, "");
-                    bool elevatedRan = false;
-                    if (adminRows.Count > 0 || cmdRows.Count > 0)
-                    {
-                        string script = BuildElevatedScript(adminRows, cmdRows);
-                        MessageBox.Show(T("Windows will now ask for administrator permission to finish the remaining items.", "ขั้นตอนต่อไปต้องใช้สิทธิ์แอดมิน Windows จะถามยืนยันก่อนทำงาน"), "ATLAS Clear™");
-                        elevatedRan = RunElevatedScript(script);
-                    }
                     string msg = T("Cleaned: ", "ล้างแล้ว: ") + AtlasPlatform.AtlasApp.FmtBytes(freedCopy);
                     if (adminRows.Count > 0 || cmdRows.Count > 0)
                         msg += elevatedRan ? T(" · admin tasks finished", " · งานที่ต้องใช้แอดมินทำเสร็จแล้ว") : T(" · admin tasks skipped (permission denied)", " · ข้ามงานที่ต้องใช้แอดมิน (ไม่ได้อนุญาต)");
