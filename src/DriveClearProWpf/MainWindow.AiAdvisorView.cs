@@ -166,8 +166,8 @@ namespace DriveClearProWpf
                 foreach (var item in items.OrderByDescending(x => x.SizeBytes).Take(12))
                     sb.AppendLine("- " + item.Category + " | " + item.SizeText + " | " + item.Protection + " | " + item.Path);
             }
-            string driveStatus = GetActionsContext();
-            if (!string.IsNullOrEmpty(driveStatus)) sb.AppendLine(driveStatus);
+            string recentActions = GetActionsContext();
+            if (!string.IsNullOrEmpty(recentActions)) sb.AppendLine(recentActions);
             return sb.ToString();
         }
 

@@ -207,7 +207,7 @@ namespace DriveClearProWpf
             }));
         }
 
-        private void BuildSchedulerView_Save(bool enabled, int days, TextBlock statusTb)
+        private void SaveScheduleChoice(bool enabled, int days, TextBlock statusTb)
         {
             _schedEnabled = enabled; _schedIntervalDays = days; SaveSchedule();
             if (statusTb != null) statusTb.Text = T("Saved", "บันทึกแล้ว") + " ✓";
@@ -260,7 +260,7 @@ namespace DriveClearProWpf
                 togOn = !togOn;
                 togBorder.Background = togOn ? B("#22c55e") : B("#334155");
                 togKnob.Margin = togOn ? new Thickness(23, 2, 0, 0) : new Thickness(3, 2, 0, 0);
-                BuildSchedulerView_Save(togOn, _schedIntervalDays, statusTb);
+                SaveScheduleChoice(togOn, _schedIntervalDays, statusTb);
             };
             Grid.SetColumn(togBorder, 1);
             togRow.Children.Add(togBorder);
@@ -270,24 +270,24 @@ namespace DriveClearProWpf
             int[] ivDays = { 7, 14, 30 };
             string[] ivLabels = { T("Weekly", "ทุกสัปดาห์"), T("Every 2 weeks", "ทุก 2 สัปดาห์"), T("Monthly", "ทุกเดือน") };
             Button[] ivBtns = new Button[3];
-            for (int ii = 0; ii < 3; ii++)
+            for (int i = 0; i < 3; i++)
             {
-                bool sel = _schedIntervalDays == ivDays[ii];
-                Button b = new Button { Content = ivLabels[ii], Background = sel ? B("#0ea5e9") : B("#1e293b"), Foreground = Wx(), BorderBrush = sel ? B("#0ea5e9") : B("#334155"), BorderThickness = new Thickness(1), Padding = new Thickness(16, 8, 16, 8), Margin = new Thickness(0, 0, 8, 0), Cursor = Cursors.Hand, Tag = ivDays[ii] };
+                bool sel = _schedIntervalDays == ivDays[i];
+                Button b = new Button { Content = ivLabels[i], Background = sel ? B("#0ea5e9") : B("#1e293b"), Foreground = Wx(), BorderBrush = sel ? B("#0ea5e9") : B("#334155"), BorderThickness = new Thickness(1), Padding = new Thickness(16, 8, 16, 8), Margin = new Thickness(0, 0, 8, 0), Cursor = Cursors.Hand, Tag = ivDays[i] };
                 Style ivSt = new Style(typeof(Button));
                 ivSt.Setters.Add(new Setter(Button.TemplateProperty, BtnTemplate()));
                 b.Style = ivSt;
-                ivBtns[ii] = b;
+                ivBtns[i] = b;
                 ivPanel.Children.Add(b);
             }
-            for (int ii2 = 0; ii2 < 3; ii2++)
+            for (int i = 0; i < 3; i++)
             {
-                Button b = ivBtns[ii2]; int ivD = ivDays[ii2];
+                Button b = ivBtns[i]; int ivD = ivDays[i];
                 b.Click += delegate
                 {
                     foreach (Button oth in ivBtns) { bool s2 = (int)oth.Tag == ivD; oth.Background = s2 ? B("#0ea5e9") : B("#1e293b"); oth.BorderBrush = s2 ? B("#0ea5e9") : B("#334155"); }
                     _schedIntervalDays = ivD;
-                    BuildSchedulerView_Save(_schedEnabled, ivD, statusTb);
+                    SaveScheduleChoice(_schedEnabled, ivD, statusTb);
                 };
             }
             sc.Children.Add(ivPanel);

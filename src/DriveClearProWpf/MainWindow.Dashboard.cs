@@ -58,7 +58,7 @@ namespace DriveClearProWpf
             bannerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(220) });
             banner.Child = bannerGrid;
 
-            StackPanel tankPanel = new StackPanel { HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center };
+            StackPanel gaugePanel = new StackPanel { HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center };
             Grid gaugeHost = new Grid { Width = 128, Height = 128 };
             gaugeHost.Children.Add(new System.Windows.Shapes.Ellipse { Stroke = B("#0d2236"), StrokeThickness = 12 });
             System.Windows.Shapes.Ellipse gaugeArc = new System.Windows.Shapes.Ellipse { Stroke = B(healthColor), StrokeThickness = 12, RenderTransformOrigin = new Point(0.5, 0.5), RenderTransform = new System.Windows.Media.RotateTransform(-90) };
@@ -71,13 +71,13 @@ namespace DriveClearProWpf
             gaugeCenter.Children.Add(new TextBlock { Text = usedPct.ToString("F0") + "%", Foreground = Wx(), FontSize = 24, FontWeight = FontWeights.Bold, HorizontalAlignment = HorizontalAlignment.Center });
             gaugeCenter.Children.Add(new TextBlock { Text = T("Used", "ใช้งาน"), Foreground = B(healthColor), FontWeight = FontWeights.Bold, FontSize = 12, HorizontalAlignment = HorizontalAlignment.Center });
             gaugeHost.Children.Add(gaugeCenter);
-            tankPanel.Children.Add(gaugeHost);
-            tankPanel.Children.Add(new TextBlock { Text = "● " + healthText, Foreground = B(healthColor), FontSize = 10, HorizontalAlignment = HorizontalAlignment.Center, Margin = new Thickness(0, 6, 0, 0) });
-            tankPanel.Children.Add(new TextBlock { Text = T("updated ", "อัปเดต ") + DateTime.Now.ToString("HH:mm:ss"), Foreground = B("#64748b"), FontSize = 9, HorizontalAlignment = HorizontalAlignment.Center, Margin = new Thickness(0, 3, 0, 0) });
+            gaugePanel.Children.Add(gaugeHost);
+            gaugePanel.Children.Add(new TextBlock { Text = "● " + healthText, Foreground = B(healthColor), FontSize = 10, HorizontalAlignment = HorizontalAlignment.Center, Margin = new Thickness(0, 6, 0, 0) });
+            gaugePanel.Children.Add(new TextBlock { Text = T("updated ", "อัปเดต ") + DateTime.Now.ToString("HH:mm:ss"), Foreground = B("#64748b"), FontSize = 9, HorizontalAlignment = HorizontalAlignment.Center, Margin = new Thickness(0, 3, 0, 0) });
             Button btnRefresh = new Button { Content = T("Refresh", "รีเฟรชข้อมูล"), Height = 24, Margin = new Thickness(0, 6, 0, 0), FontSize = 10, FontWeight = FontWeights.SemiBold, Background = B("#0d2236"), Foreground = B("#38bdf8"), BorderBrush = B("#1e3a5f"), BorderThickness = new Thickness(1), Template = BtnTemplate(), Cursor = System.Windows.Input.Cursors.Hand, Padding = new Thickness(10, 0, 10, 0) };
             btnRefresh.Click += (s, e) => RefreshDashboard();
-            tankPanel.Children.Add(btnRefresh);
-            bannerGrid.Children.Add(tankPanel);
+            gaugePanel.Children.Add(btnRefresh);
+            bannerGrid.Children.Add(gaugePanel);
 
             Grid statsGrid = new Grid { Margin = new Thickness(10, 0, 10, 0) };
             statsGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1.0, GridUnitType.Star) });
@@ -88,7 +88,7 @@ namespace DriveClearProWpf
             AtlasHeroMetric(statsGrid, 0, 2, "", T("Files Scanned", "ไฟล์สแกน"), (string.IsNullOrEmpty(lastFilesScanned) ? "—" : lastFilesScanned) + "\n" + T("files", "ไฟล์"), T("View all >", "ดูทั้งหมด >"), "#38bdf8", out _dashFilesScannedTb, () => NavigateTo("Scan"));
             AtlasHeroMetric(statsGrid, 1, 0, "", T("Storage Used", "พื้นที่ใช้"), FmtBytes(usedBytes) + "\nof " + FmtBytes(totalBytes), T("Analyze >", "วิเคราะห์ >"), "#a78bfa", out _dashStorageTb, StartDashboardFolderAnalysis);
             AtlasHeroMetric(statsGrid, 1, 1, "", T("Health Score", "คะแนนสุขภาพ"), ((100 - (int)usedPct)).ToString() + "/100\n" + healthText, T("Analyze >", "วิเคราะห์ >"), "#22c55e", out _dashHealthTb, StartDashboardFolderAnalysis);
-            AtlasHeroMetric(statsGrid, 1, 2, "", T("Reclaimable", "ล้างได้อีก"), (string.IsNullOrEmpty(lastDeepScanTotal) ? T("Scan to see", "กดสแกนเพื่อดู") : lastDeepScanTotal) + "\n" + T("from deep scan", "จากการสแกนลึก"), T("Deep Clean >", "ล้างลึก >"), "#2dd4bf", out _dashDriveCountTb, () => NavigateTo("DeepClear"));
+            AtlasHeroMetric(statsGrid, 1, 2, "", T("Reclaimable", "ล้างได้อีก"), (string.IsNullOrEmpty(lastDeepScanTotal) ? T("Scan to see", "กดสแกนเพื่อดู") : lastDeepScanTotal) + "\n" + T("from deep scan", "จากการสแกนลึก"), T("Deep Clean >", "ล้างลึก >"), "#2dd4bf", out _dashReclaimableTb, () => NavigateTo("DeepClear"));
             Grid.SetColumn(statsGrid, 1);
             bannerGrid.Children.Add(statsGrid);
 
@@ -165,9 +165,9 @@ namespace DriveClearProWpf
             DockPanel foldersPanel = new DockPanel();
             tbl2.Child = foldersPanel;
             foldersPanel.Children.Add(AtlasTblHeader(T("Largest Folders", "โฟลเดอร์ใหญ่สุด"), T("Analyze >", "วิเคราะห์ >"), () => NavigateTo("Folders")));
-            _dashFoldersSp2 = new StackPanel();
-            _dashFoldersSp2.Children.Add(new TextBlock { Text = "Loading…", Foreground = B("#475569"), FontSize = 12, Margin = new Thickness(0, 4, 0, 0) });
-            foldersPanel.Children.Add(new ScrollViewer { Content = _dashFoldersSp2, VerticalScrollBarVisibility = ScrollBarVisibility.Hidden });
+            _dashFoldersSp = new StackPanel();
+            _dashFoldersSp.Children.Add(new TextBlock { Text = "Loading…", Foreground = B("#475569"), FontSize = 12, Margin = new Thickness(0, 4, 0, 0) });
+            foldersPanel.Children.Add(new ScrollViewer { Content = _dashFoldersSp, VerticalScrollBarVisibility = ScrollBarVisibility.Hidden });
 
             Border tbl3 = AtlasTableCard();
             Grid.SetColumn(tbl3, 4);
@@ -175,9 +175,9 @@ namespace DriveClearProWpf
             DockPanel actPanel = new DockPanel();
             tbl3.Child = actPanel;
             actPanel.Children.Add(AtlasTblHeader(T("Recent Activity", "กิจกรรมล่าสุด"), T("Refresh", "รีเฟรช"), () => { FillDashboardActivity(); SetBottomStatus(T("Activity updated", "อัปเดตกิจกรรมล่าสุดแล้ว") + " · " + DateTime.Now.ToString("HH:mm:ss")); }));
-            _dashActivitySp2 = new StackPanel();
+            _dashActivitySp = new StackPanel();
             FillDashboardActivity();
-            actPanel.Children.Add(new ScrollViewer { Content = _dashActivitySp2, VerticalScrollBarVisibility = ScrollBarVisibility.Hidden });
+            actPanel.Children.Add(new ScrollViewer { Content = _dashActivitySp, VerticalScrollBarVisibility = ScrollBarVisibility.Hidden });
 
             LoadDashboardLargestFolders();
             AutoEstimateReclaimable();

@@ -22,7 +22,7 @@ namespace DriveClearProWpf
         private void AutoEstimateReclaimable()
         {
             if (_deepScanning || _estimatingReclaimable) return;
-            var target = _dashDriveCountTb;
+            var target = _dashReclaimableTb;
             if (target == null) return;
 
             DateTime lastDeep;
@@ -56,7 +56,7 @@ namespace DriveClearProWpf
                 {
                     _estimatingReclaimable = false;
                     try { AtlasAI.Remember("lastDeepScanTotal", FmtBytes(totalC2)); AtlasAI.Remember("lastDeepScanAt", DateTime.Now.ToString("yyyy-MM-dd HH:mm")); } catch { }
-                    if (_dashDriveCountTb == target)
+                    if (_dashReclaimableTb == target)
                     {
                         target.Text = FmtBytes(totalC2) + "\n" + T("from deep scan", "จากการสแกนลึก");
                     }
@@ -113,59 +113,59 @@ namespace DriveClearProWpf
 
         private void FillDashboardActivity()
         {
-            if (_dashActivitySp2 == null) return;
-            _dashActivitySp2.Children.Clear();
+            if (_dashActivitySp == null) return;
+            _dashActivitySp.Children.Clear();
 
             string lastScan = AtlasAI.Recall("lastScan");
             string lastScanFound = AtlasAI.Recall("lastScanFound");
             string lastLargeScan = AtlasAI.Recall("lastLargeScan");
             string lastAppCacheScan = AtlasAI.Recall("lastAppCacheScan");
             string lastFolderScan = AtlasAI.Recall("lastFolderScan");
-            var items = new List<Tuple<DateTime, Border>>();
+            var entries = new List<Tuple<DateTime, Border>>();
 
             if (!string.IsNullOrEmpty(lastScan))
-                items.Add(Tuple.Create(ActivityTime(lastScan),
+                entries.Add(Tuple.Create(ActivityTime(lastScan),
                     DashboardActivityRow(T("Junk scan", "สแกนขยะ"), lastScanFound, lastScan, "#38bdf8",
                         delegate { NavigateTo("Scan"); })));
             if (!string.IsNullOrEmpty(lastAppCacheScan))
             {
                 string when = AtlasAI.Recall("lastAppCacheScanAt");
-                items.Add(Tuple.Create(ActivityTime(when),
+                entries.Add(Tuple.Create(ActivityTime(when),
                     DashboardActivityRow(T("App cache scan", "ค้นหาแคชแอป"), lastAppCacheScan, when, "#0ea5e9",
                         delegate { NavigateTo("LargeFiles"); })));
             }
             if (!string.IsNullOrEmpty(lastLargeScan))
             {
                 string when = AtlasAI.Recall("lastLargeScanAt");
-                items.Add(Tuple.Create(ActivityTime(when),
+                entries.Add(Tuple.Create(ActivityTime(when),
                     DashboardActivityRow(T("Large files", "ไฟล์ขนาดใหญ่"), lastLargeScan, when, "#8b5cf6",
                         delegate { NavigateTo("LargeFiles"); })));
             }
             if (!string.IsNullOrEmpty(lastFolderScan))
             {
                 string when = AtlasAI.Recall("lastFolderScanAt");
-                items.Add(Tuple.Create(ActivityTime(when),
+                entries.Add(Tuple.Create(ActivityTime(when),
                     DashboardActivityRow(T("Folder analysis", "วิเคราะห์โฟลเดอร์"), lastFolderScan, when, "#22c55e",
                         delegate { NavigateTo("Folders"); })));
             }
             string lastDeepClean = AtlasAI.Recall("lastDeepClean");
             string lastDeepScan = AtlasAI.Recall("lastDeepScanTotal");
             if (!string.IsNullOrEmpty(lastDeepClean))
-                items.Add(Tuple.Create(ActivityTime(AtlasAI.Recall("lastDeepCleanAt")),
+                entries.Add(Tuple.Create(ActivityTime(AtlasAI.Recall("lastDeepCleanAt")),
                     DashboardActivityRow(T("Deep clean", "ล้างลึก"), lastDeepClean,
                         AtlasAI.Recall("lastDeepCleanAt"), "#2dd4bf",
                         delegate { NavigateTo("DeepClear"); })));
             if (!string.IsNullOrEmpty(lastDeepScan))
-                items.Add(Tuple.Create(ActivityTime(AtlasAI.Recall("lastDeepScanAt")),
+                entries.Add(Tuple.Create(ActivityTime(AtlasAI.Recall("lastDeepScanAt")),
                     DashboardActivityRow(T("Deep scan", "สแกนลึก"),
                         T("found ", "พบขยะ ") + lastDeepScan,
                         AtlasAI.Recall("lastDeepScanAt"), "#8b5cf6",
                         delegate { NavigateTo("DeepClear"); })));
 
-            foreach (var pick in items.OrderByDescending(x => x.Item1).Take(5))
-                _dashActivitySp2.Children.Add(pick.Item2);
-            if (items.Count == 0)
-                _dashActivitySp2.Children.Add(DashboardActivityRow(T("Ready", "พร้อมใช้งาน"),
+            foreach (var pick in entries.OrderByDescending(x => x.Item1).Take(5))
+                _dashActivitySp.Children.Add(pick.Item2);
+            if (entries.Count == 0)
+                _dashActivitySp.Children.Add(DashboardActivityRow(T("Ready", "พร้อมใช้งาน"),
                     T("Start with Scan Now or App Cache Finder", "เริ่มจาก สแกนทันที หรือ ค้นหาแคชแอป"),
                     "", "#64748b", delegate { NavigateTo("Scan"); }));
         }
@@ -211,7 +211,7 @@ namespace DriveClearProWpf
 
         private void LoadDashboardLargestFolders()
         {
-            var panel = _dashFoldersSp2;
+            var panel = _dashFoldersSp;
             if (panel == null) return;
             if (_dashFolderCacheItems != null && (DateTime.Now - _dashFolderCacheAt).TotalMinutes < 5)
             {
@@ -237,7 +237,7 @@ namespace DriveClearProWpf
                 {
                     _dashFolderCacheItems = found;
                     _dashFolderCacheAt = DateTime.Now;
-                    if (_dashFoldersSp2 != panel) return; // navigated away
+                    if (_dashFoldersSp != panel) return; // navigated away
                     panel.Children.Clear();
                     if (found.Count == 0)
                     {
@@ -287,7 +287,7 @@ namespace DriveClearProWpf
             long used = drv.TotalSize - drv.AvailableFreeSpace;
             long free = drv.AvailableFreeSpace;
 
-            string cross = pct < 70 ? "#22c55e" : pct < 86 ? "#f59e0b" : pct < 95 ? "#f97316" : "#ef4444";
+            string healthColor = pct < 70 ? "#22c55e" : pct < 86 ? "#f59e0b" : pct < 95 ? "#f97316" : "#ef4444";
             string status = pct < 70 ? T("Healthy", "ปกติ") :
                             pct < 86 ? T("Warning", "เตือน") :
                             pct < 95 ? T("Nearly full", "ใกล้เต็ม") : T("Critical", "วิกฤต");
@@ -299,7 +299,7 @@ namespace DriveClearProWpf
                 Padding = new Thickness(14, 12, 14, 12),
                 Margin = new Thickness(0, 0, 0, 10),
                 Background = BgMain(),
-                BorderBrush = B(cross), BorderThickness = new Thickness(1),
+                BorderBrush = B(healthColor), BorderThickness = new Thickness(1),
                 CornerRadius = new CornerRadius(10)
             };
 
@@ -318,7 +318,7 @@ namespace DriveClearProWpf
             };
             circle.Child = new TextBlock
             {
-                Text = letter, Foreground = B(cross), FontSize = 14.0,
+                Text = letter, Foreground = B(healthColor), FontSize = 14.0,
                 FontWeight = FontWeights.Bold, HorizontalAlignment = HorizontalAlignment.Center,
                 VerticalAlignment = VerticalAlignment.Center
             };
@@ -345,7 +345,7 @@ namespace DriveClearProWpf
             };
             badge.Child = new TextBlock
             {
-                Text = status, Foreground = B(cross), FontSize = 11.0, FontWeight = FontWeights.Bold
+                Text = status, Foreground = B(healthColor), FontSize = 11.0, FontWeight = FontWeights.Bold
             };
             Grid.SetColumn(badge, 2);
             topGrid.Children.Add(badge);
@@ -357,7 +357,7 @@ namespace DriveClearProWpf
             barGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(Math.Max(1, pct), GridUnitType.Star) });
             barGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(Math.Max(1, 100 - pct), GridUnitType.Star) });
 
-            var usedBar = new Border { Background = B(cross), CornerRadius = new CornerRadius(8, 0, 0, 8) };
+            var usedBar = new Border { Background = B(healthColor), CornerRadius = new CornerRadius(8, 0, 0, 8) };
             var freeBar = new Border { Background = B("#263244"), CornerRadius = new CornerRadius(0, 8, 8, 0) };
             Grid.SetColumn(usedBar, 0);
             Grid.SetColumn(freeBar, 1);
@@ -371,7 +371,7 @@ namespace DriveClearProWpf
             labelGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
             labelGrid.Children.Add(new TextBlock
             {
-                Text = T("Used", "ใช้ไป") + " " + pct.ToString("F0") + "%", Foreground = B(cross),
+                Text = T("Used", "ใช้ไป") + " " + pct.ToString("F0") + "%", Foreground = B(healthColor),
                 FontSize = 12.0, FontWeight = FontWeights.Bold
             });
             double freePct = drv.TotalSize > 0 ? (double)free * 100.0 / drv.TotalSize : 0;
@@ -392,7 +392,7 @@ namespace DriveClearProWpf
             statsGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
 
             var totalBox = DriveStatBox(T("Total", "ทั้งหมด"), FmtBytes(drv.TotalSize), "#38bdf8");
-            var usedBox = DriveStatBox(T("Used", "ใช้ไป"), FmtBytes(used), cross);
+            var usedBox = DriveStatBox(T("Used", "ใช้ไป"), FmtBytes(used), healthColor);
             var freeBox = DriveStatBox(T("Free", "เหลือ"), FmtBytes(free), "#22c55e");
 
             Grid.SetColumn(totalBox, 0); statsGrid.Children.Add(totalBox);

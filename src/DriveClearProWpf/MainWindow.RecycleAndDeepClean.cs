@@ -109,8 +109,8 @@ namespace DriveClearProWpf
                 CornerRadius = new CornerRadius(12), Padding = new Thickness(18, 15, 18, 15),
                 Margin = new Thickness(0, 0, 0, 14)
             };
-            var en = new StackPanel();
-            en.Children.Add(new TextBlock {
+            var explainSp = new StackPanel();
+            explainSp.Children.Add(new TextBlock {
                 Text = T("ATLAS checks every item against its knowledge base and tells you exactly what it is and whether it can go.",
                          "ATLAS ตรวจทุกรายการกับฐานความรู้ แล้วบอกตรงๆ ว่ามันคืออะไร และลบได้หรือไม่"),
                 Foreground = TxSub(), FontSize = 12, TextWrapping = TextWrapping.Wrap,
@@ -136,8 +136,8 @@ namespace DriveClearProWpf
                 chip.Child = cs;
                 leg.Children.Add(chip);
             }
-            en.Children.Add(leg);
-            explain.Child = en;
+            explainSp.Children.Add(leg);
+            explain.Child = explainSp;
             p.Children.Add(explain);
 
             var actions = new WrapPanel { Margin = new Thickness(0, 0, 0, 12) };

@@ -216,7 +216,7 @@ namespace DriveClearProWpf
         }
 
         // Runs on a worker thread: C:'s free percentage against the Windows floor, shown in the status bar.
-        double WindowsFloorPercentPageLaunch()
+        double ReportWindowsFloor()
         {
             double pct = 0;
             try { var c = new DriveInfo("C"); pct = c.AvailableFreeSpace * 100.0 / c.TotalSize; } catch { }

@@ -16,9 +16,9 @@ namespace DriveClearProWpf
     {
         // ---- Dashboard ----
         UIElement _dashCache;
-        TextBlock _dashLastScanTb, _dashJunkFoundTb, _dashFilesScannedTb, _dashStorageTb, _dashHealthTb, _dashDriveCountTb;
+        TextBlock _dashLastScanTb, _dashJunkFoundTb, _dashFilesScannedTb, _dashStorageTb, _dashHealthTb, _dashReclaimableTb;
         TextBlock _dashStep1Tb, _dashStep2Tb, _dashStep3Tb, _dashStep4Tb;
-        StackPanel _dashDrivesSp, _dashFoldersSp2, _dashActivitySp2;
+        StackPanel _dashDrivesSp, _dashFoldersSp, _dashActivitySp;
         List<StorageItem> _dashFolderCacheItems;
         DateTime _dashFolderCacheAt;
         bool _estimatingReclaimable;

@@ -90,7 +90,7 @@ public partial class MainWindow
             double sweepAngle = (pct / 100.0) * 2 * Math.PI;
             double endAngle = startAngle + sweepAngle;
             double sx = cx + r * Math.Cos(startAngle), sy = cy + r * Math.Sin(startAngle);
-            double ex2 = cx + r * Math.Cos(endAngle), ey2 = cy + r * Math.Sin(endAngle);
+            double ex = cx + r * Math.Cos(endAngle), ey = cy + r * Math.Sin(endAngle);
             var arcPath = new System.Windows.Shapes.Path
             {
                 Stroke = B(colorHex), StrokeThickness = thick, Fill = Brushes.Transparent,
@@ -98,7 +98,7 @@ public partial class MainWindow
             };
             var pg = new PathGeometry();
             var pf = new PathFigure { StartPoint = new Point(sx, sy), IsClosed = false };
-            pf.Segments.Add(new ArcSegment(new Point(ex2, ey2), new Size(r, r), 0, pct > 50, SweepDirection.Clockwise, true));
+            pf.Segments.Add(new ArcSegment(new Point(ex, ey), new Size(r, r), 0, pct > 50, SweepDirection.Clockwise, true));
             pg.Figures.Add(pf);
             arcPath.Data = pg;
             canvas.Children.Add(arcPath);
@@ -201,7 +201,7 @@ public partial class MainWindow
             var done = await RunBusyAsync(T("Finding largest files and folders on C...", "\u0e01\u0e33\u0e25\u0e31\u0e07\u0e2b\u0e32\u0e44\u0e1f\u0e25\u0e4c\u0e41\u0e25\u0e30\u0e42\u0e1f\u0e25\u0e40\u0e14\u0e2d\u0e23\u0e4c\u0e17\u0e35\u0e48\u0e43\u0e2b\u0e0d\u0e48\u0e42\u0e15\u0e43\u0e19 C..."),
                 () => CollectLargeScanItems(@"C:\", minFile, minFolder, 300));
             _ = RunBusyAsync(T("Reading C: state. Windows safety floor stays safe...", "\u0e2d\u0e48\u0e32\u0e19\u0e2a\u0e16\u0e32\u0e19\u0e30 C: \u0e0a\u0e31\u0e49\u0e19\u0e04\u0e27\u0e32\u0e21\u0e1b\u0e25\u0e2d\u0e14\u0e20\u0e31\u0e22 Windows \u0e22\u0e31\u0e07\u0e44\u0e21\u0e48\u0e2a\u0e31\u0e21\u0e1c\u0e31\u0e2a..."),
-                () => WindowsFloorPercentPageLaunch());
+                () => ReportWindowsFloor());
             if (!OnJobPage(job, done)) return;
             if (done.Count == 0)
             {
@@ -213,12 +213,12 @@ public partial class MainWindow
             items.Clear(); foreach (var i in done) items.Add(i);
             SelectOnly(done[0].Selected);
             resultsGrid.UpdateLayout();
-            var filteredL = FilterTempJunkScanItems(done);
-            var totalRootL = filteredL.Where(i => string.Equals(i.Kind, "Folder", StringComparison.OrdinalIgnoreCase) && PathInside(@"C:\", i.Path)).Sum(i => i.SizeBytes);
-            var breakdownL = LargeScanBreakdown(filteredL);
+            var filtered = FilterTempJunkScanItems(done);
+            var rootTotal = filtered.Where(i => string.Equals(i.Kind, "Folder", StringComparison.OrdinalIgnoreCase) && PathInside(@"C:\", i.Path)).Sum(i => i.SizeBytes);
+            var breakdown = LargeScanBreakdown(filtered);
             resultSummaryTb.Text = T(
-                $"{filteredL.Count} large files/folders on C  \u2022  C:\\ total: {FmtBytes(totalRootL)}  \u2022  All OUTSIDE {HealthyWindowsMinFreeText()} stay in clean-mode  \u2022  {breakdownL}",
-                $"{filteredL.Count} \u0e1e\u0e1a\u0e44\u0e1f\u0e25\u0e4c/\u0e42\u0e1f\u0e25\u0e40\u0e14\u0e2d\u0e23\u0e4c\u0e43\u0e2b\u0e0d\u0e48\u0e41\u0e25\u0e30\u0e40\u0e01\u0e48\u0e32\u0e1a\u0e19 C  \u2022  \u0e43\u0e19 C:\\ \u0e23\u0e27\u0e21 {FmtBytes(totalRootL)}  \u2022  \u0e02\u0e49\u0e32\u0e07\u0e19\u0e2d\u0e01\u0e17\u0e31\u0e49\u0e07\u0e2b\u0e21\u0e14 {HealthyWindowsMinFreeText()} \u0e15\u0e33\u0e2d\u0e22\u0e39\u0e48\u0e43\u0e19\u0e42\u0e2b\u0e21\u0e14 \u0e40\u0e04\u0e25\u0e35\u0e22\u0e23\u0e4c\u0e40\u0e15\u0e47\u0e21  \u2022  {breakdownL}");
+                $"{filtered.Count} large files/folders on C  \u2022  C:\\ total: {FmtBytes(rootTotal)}  \u2022  All OUTSIDE {HealthyWindowsMinFreeText()} stay in clean-mode  \u2022  {breakdown}",
+                $"{filtered.Count} \u0e1e\u0e1a\u0e44\u0e1f\u0e25\u0e4c/\u0e42\u0e1f\u0e25\u0e40\u0e14\u0e2d\u0e23\u0e4c\u0e43\u0e2b\u0e0d\u0e48\u0e41\u0e25\u0e30\u0e40\u0e01\u0e48\u0e32\u0e1a\u0e19 C  \u2022  \u0e43\u0e19 C:\\ \u0e23\u0e27\u0e21 {FmtBytes(rootTotal)}  \u2022  \u0e02\u0e49\u0e32\u0e07\u0e19\u0e2d\u0e01\u0e17\u0e31\u0e49\u0e07\u0e2b\u0e21\u0e14 {HealthyWindowsMinFreeText()} \u0e15\u0e33\u0e2d\u0e22\u0e39\u0e48\u0e43\u0e19\u0e42\u0e2b\u0e21\u0e14 \u0e40\u0e04\u0e25\u0e35\u0e22\u0e23\u0e4c\u0e40\u0e15\u0e47\u0e21  \u2022  {breakdown}");
         };
         btnAppCache.Click += (_, _) => StartAppCacheScan();
         btnOpen.Click += (_, _) => OpenSelected();
@@ -305,22 +305,22 @@ public partial class MainWindow
         var btnRow = new WrapPanel { Margin = new Thickness(0, 0, 0, 10) };
         var btnFind = RoundedBtn(T("Find old files", "\u0e2b\u0e32\u0e44\u0e1f\u0e25\u0e4c\u0e40\u0e01\u0e48\u0e32"), "#8b5cf6", "#f1f5f9");
         var btnDup = RoundedBtn(T("Find duplicates", "\u0e2b\u0e32\u0e44\u0e1f\u0e25\u0e4c\u0e0b\u0e49\u0e33"), "#0ea5e9", "#f1f5f9");
-        var btnMove2 = RoundedBtn(T("Move to other drive", "\u0e22\u0e49\u0e32\u0e22\u0e44\u0e1b\u0e44\u0e14\u0e23\u0e1f\u0e4c\u0e2d\u0e37\u0e48\u0e19"), "#22c55e", "#f1f5f9");
-        var btnOpen2 = RoundedBtn(T("Open Folder", "\u0e40\u0e1b\u0e34\u0e14\u0e42\u0e1f\u0e25\u0e40\u0e14\u0e2d\u0e23\u0e4c"), "#1e3a5f", "#f1f5f9");
-        var btnRecycle2 = RoundedBtn(T("Recycle", "\u0e22\u0e49\u0e32\u0e22\u0e16\u0e31\u0e07\u0e02\u0e22\u0e30"), "#f59e0b", "#f1f5f9");
-        var btnExport2 = RoundedBtn(T("Export CSV", "\u0e2a\u0e48\u0e07\u0e2d\u0e2d\u0e01 CSV"), "#1e3a5f", "#f1f5f9");
+        var btnMove = RoundedBtn(T("Move to other drive", "\u0e22\u0e49\u0e32\u0e22\u0e44\u0e1b\u0e44\u0e14\u0e23\u0e1f\u0e4c\u0e2d\u0e37\u0e48\u0e19"), "#22c55e", "#f1f5f9");
+        var btnOpen = RoundedBtn(T("Open Folder", "\u0e40\u0e1b\u0e34\u0e14\u0e42\u0e1f\u0e25\u0e40\u0e14\u0e2d\u0e23\u0e4c"), "#1e3a5f", "#f1f5f9");
+        var btnRecycle = RoundedBtn(T("Recycle", "\u0e22\u0e49\u0e32\u0e22\u0e16\u0e31\u0e07\u0e02\u0e22\u0e30"), "#f59e0b", "#f1f5f9");
+        var btnExport = RoundedBtn(T("Export CSV", "\u0e2a\u0e48\u0e07\u0e2d\u0e2d\u0e01 CSV"), "#1e3a5f", "#f1f5f9");
         btnFind.Click += (_, _) => StartOldFilesScan();
         btnDup.Click += (_, _) => StartDuplicateScan();
-        btnMove2.Click += (_, _) => MoveSelectedToOtherDrive();
-        btnOpen2.Click += (_, _) => OpenSelected();
-        btnRecycle2.Click += (_, _) => RecycleSelected();
-        btnExport2.Click += (_, _) => ExportReport();
+        btnMove.Click += (_, _) => MoveSelectedToOtherDrive();
+        btnOpen.Click += (_, _) => OpenSelected();
+        btnRecycle.Click += (_, _) => RecycleSelected();
+        btnExport.Click += (_, _) => ExportReport();
         btnRow.Children.Add(btnFind);
         btnRow.Children.Add(btnDup);
-        btnRow.Children.Add(btnMove2);
-        btnRow.Children.Add(btnOpen2);
-        btnRow.Children.Add(btnRecycle2);
-        btnRow.Children.Add(btnExport2);
+        btnRow.Children.Add(btnMove);
+        btnRow.Children.Add(btnOpen);
+        btnRow.Children.Add(btnRecycle);
+        btnRow.Children.Add(btnExport);
         toolStack.Children.Add(btnRow);
 
         toolStack.Children.Add(new TextBlock
