@@ -15,7 +15,7 @@ namespace DriveClearProWpf
 {
     public partial class MainWindow : AtlasPlatform.AtlasApp
     {
-        private string BuildElevatedScript(System.Collections.Generic.List<DeepRow> adminRows, System.Collections.Generic.List<DeepRow> cmdRows)
+        private string BuildElevatedScript(List<DeepRow> adminRows, List<DeepRow> cmdRows)
         {
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("$ErrorActionPreference = 'SilentlyContinue'");
@@ -95,7 +95,7 @@ namespace DriveClearProWpf
                 MessageBox.Show(T("Tick at least one group first.", "ติ๊กเลือกอย่างน้อย 1 กลุ่มก่อน"), "ATLAS Clear™");
                 return;
             }
-            bool th = AtlasPlatform.AtlasApp._lang == "TH";
+            bool th = _lang == "TH";
             long total = 0;
             StringBuilder list = new StringBuilder();
             int cautionCount = 0;
@@ -107,7 +107,7 @@ namespace DriveClearProWpf
             }
             string warn = T("Permanently clean the selected groups?\n\n", "ล้างกลุ่มที่เลือกแบบถาวร?\n\n")
                 + list.ToString() + "\n"
-                + T("Space to reclaim: ", "พื้นที่ที่จะได้คืน: ") + AtlasPlatform.AtlasApp.FmtBytes(total) + "\n\n"
+                + T("Space to reclaim: ", "พื้นที่ที่จะได้คืน: ") + FmtBytes(total) + "\n\n"
                 + T("Items are deleted permanently, not moved to the Recycle Bin — moving to the bin would not free any space.", "รายการเหล่านี้จะถูกลบถาวร ไม่ผ่านถังขยะ เพราะการย้ายลงถังขยะไม่ได้คืนพื้นที่จริง");
             if (cautionCount > 0) warn = T("Some selected groups are marked Check first.\n\n", "มีบางกลุ่มที่ติดป้าย ลบได้ ควรดูก่อน\n\n") + warn;
             if (MessageBox.Show(warn, T("Confirm deep clean", "ยืนยันการล้างลึก"), MessageBoxButton.YesNo, MessageBoxImage.Warning) != MessageBoxResult.Yes) return;
@@ -124,12 +124,10 @@ namespace DriveClearProWpf
             }
 
             SetBusy(true, T("Cleaning...", "กำลังล้าง..."));
-            List<DeepRow> userSnapshot = userRows;
             ThreadPool.QueueUserWorkItem(delegate
             {
                 long freed = 0;
-                foreach (DeepRow r in userSnapshot) { try { freed += CleanOneTarget(r); } catch { } }
-                long freedCopy = freed;
+                foreach (DeepRow r in userRows) { try { freed += CleanOneTarget(r); } catch { } }
                 bool elevatedRan = false;
                 if (adminRows.Count > 0 || cmdRows.Count > 0)
                 {
@@ -143,21 +141,21 @@ namespace DriveClearProWpf
                 Dispatcher.BeginInvoke(new Action(delegate
                 {
                     SetBusy(false, "");
-                    string msg = T("Cleaned: ", "ล้างแล้ว: ") + AtlasPlatform.AtlasApp.FmtBytes(freedCopy);
+                    string msg = T("Cleaned: ", "ล้างแล้ว: ") + FmtBytes(freed);
                     if (adminRows.Count > 0 || cmdRows.Count > 0)
                         msg += elevatedRan ? T(" · admin tasks finished", " · งานที่ต้องใช้แอดมินทำเสร็จแล้ว") : T(" · admin tasks skipped (permission denied)", " · ข้ามงานที่ต้องใช้แอดมิน (ไม่ได้อนุญาต)");
                     SetTopStatus(msg, true);
                     SetBottomStatus(msg);
                     try
                     {
-                        AtlasAI.Remember("lastDeepClean", T("freed ", "คืนพื้นที่ ") + AtlasPlatform.AtlasApp.FmtBytes(freedCopy));
+                        AtlasAI.Remember("lastDeepClean", T("freed ", "คืนพื้นที่ ") + FmtBytes(freed));
                         AtlasAI.Remember("lastDeepCleanAt", DateTime.Now.ToString("yyyy-MM-dd HH:mm"));
                     }
                     catch { }
                     _dashCache = null;
                     MessageBox.Show(msg + "\n\n" + T("Re-scanning to show the new numbers.", "กำลังสแกนใหม่เพื่ออัปเดตตัวเลข"), "ATLAS Clear™");
                     StartDeepScan();
-                }), new object[0]);
+                }));
             });
         }
 

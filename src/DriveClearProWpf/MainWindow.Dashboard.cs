@@ -35,7 +35,6 @@ namespace DriveClearProWpf
             string lastScanTime = AtlasAI.Recall("lastScan");
             string lastJunkCount = AtlasAI.Recall("lastScanFound");
             string lastFilesScanned = AtlasAI.Recall("lastScanFiles");
-            AtlasAI.Recall("scanRunCount");
             string lastLargeScan = AtlasAI.Recall("lastLargeScan");
             string lastDeepClean = AtlasAI.Recall("lastDeepClean");
             string lastDeepScanTotal = AtlasAI.Recall("lastDeepScanTotal");
@@ -87,7 +86,7 @@ namespace DriveClearProWpf
             AtlasHeroMetric(statsGrid, 0, 1, "", T("Junk Found", "ขยะที่พบ"), (string.IsNullOrEmpty(lastJunkCount) ? "—" : lastJunkCount) + "\n" + T("last scan", "ล่าสุด"), T("Clean >", "ทำความสะอาด >"), "#f59e0b", out _dashJunkFoundTb, StartDashboardJunkScan);
             AtlasHeroMetric(statsGrid, 0, 2, "", T("Files Scanned", "ไฟล์สแกน"), (string.IsNullOrEmpty(lastFilesScanned) ? "—" : lastFilesScanned) + "\n" + T("files", "ไฟล์"), T("View all >", "ดูทั้งหมด >"), "#38bdf8", out _dashFilesScannedTb, () => NavigateTo("Scan"));
             AtlasHeroMetric(statsGrid, 1, 0, "", T("Storage Used", "พื้นที่ใช้"), FmtBytes(usedBytes) + "\nof " + FmtBytes(totalBytes), T("Analyze >", "วิเคราะห์ >"), "#a78bfa", out _dashStorageTb, StartDashboardFolderAnalysis);
-            AtlasHeroMetric(statsGrid, 1, 1, "", T("Health Score", "คะแนนสุขภาพ"), ((100 - (int)usedPct)).ToString() + "/100\n" + healthText, T("Analyze >", "วิเคราะห์ >"), "#22c55e", out _dashHealthTb, StartDashboardFolderAnalysis);
+            AtlasHeroMetric(statsGrid, 1, 1, "", T("Health Score", "คะแนนสุขภาพ"), (100 - (int)usedPct).ToString() + "/100\n" + healthText, T("Analyze >", "วิเคราะห์ >"), "#22c55e", out _dashHealthTb, StartDashboardFolderAnalysis);
             AtlasHeroMetric(statsGrid, 1, 2, "", T("Reclaimable", "ล้างได้อีก"), (string.IsNullOrEmpty(lastDeepScanTotal) ? T("Scan to see", "กดสแกนเพื่อดู") : lastDeepScanTotal) + "\n" + T("from deep scan", "จากการสแกนลึก"), T("Deep Clean >", "ล้างลึก >"), "#2dd4bf", out _dashReclaimableTb, () => NavigateTo("DeepClear"));
             Grid.SetColumn(statsGrid, 1);
             bannerGrid.Children.Add(statsGrid);

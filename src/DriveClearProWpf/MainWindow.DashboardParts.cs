@@ -18,7 +18,6 @@ namespace DriveClearProWpf
 {
     public partial class MainWindow : AtlasApp
     {
-        /* ---- DriveClear methods ---- */
         private void AutoEstimateReclaimable()
         {
             if (_deepScanning || _estimatingReclaimable) return;
@@ -36,31 +35,30 @@ namespace DriveClearProWpf
 
             var th = new Thread(() =>
             {
-                long totalC = 0;
+                long total = 0;
                 try
                 {
                     foreach (var t in ClearKnowledge.Targets())
                     {
                         if (t.Level == 2) continue;
                         if (t.Id == "winsxs" || t.Id == "restore-points") continue;
-                        if (t.Id == "recycle-bin") { totalC += RecycleBinBytes(); continue; }
+                        if (t.Id == "recycle-bin") { total += RecycleBinBytes(); continue; }
                         foreach (var p in t.Paths)
                             foreach (var rp in ClearKnowledge.ResolvePaths(p))
-                                totalC += ClearKnowledge.MeasureSize(rp);
+                                total += ClearKnowledge.MeasureSize(rp);
                     }
                 }
                 catch { }
 
-                long totalC2 = totalC;
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
                     _estimatingReclaimable = false;
-                    try { AtlasAI.Remember("lastDeepScanTotal", FmtBytes(totalC2)); AtlasAI.Remember("lastDeepScanAt", DateTime.Now.ToString("yyyy-MM-dd HH:mm")); } catch { }
+                    try { AtlasAI.Remember("lastDeepScanTotal", FmtBytes(total)); AtlasAI.Remember("lastDeepScanAt", DateTime.Now.ToString("yyyy-MM-dd HH:mm")); } catch { }
                     if (_dashReclaimableTb == target)
                     {
-                        target.Text = FmtBytes(totalC2) + "\n" + T("from deep scan", "จากการสแกนลึก");
+                        target.Text = FmtBytes(total) + "\n" + T("from deep scan", "จากการสแกนลึก");
                     }
-                    SetBottomStatus(T("Reclaimable space: ", "พื้นที่ที่ล้างได้: ") + FmtBytes(totalC2));
+                    SetBottomStatus(T("Reclaimable space: ", "พื้นที่ที่ล้างได้: ") + FmtBytes(total));
                 }));
             });
             th.IsBackground = true;
@@ -283,7 +281,7 @@ namespace DriveClearProWpf
 
         private Border BuildDriveCard(System.IO.DriveInfo drv)
         {
-            double pct = drv.TotalSize > 0 ? (double)(drv.TotalSize - drv.AvailableFreeSpace) * 100.0 / drv.TotalSize : 0;
+            double pct = drv.TotalSize > 0 ? (drv.TotalSize - drv.AvailableFreeSpace) * 100.0 / drv.TotalSize : 0;
             long used = drv.TotalSize - drv.AvailableFreeSpace;
             long free = drv.AvailableFreeSpace;
 
@@ -374,7 +372,7 @@ namespace DriveClearProWpf
                 Text = T("Used", "ใช้ไป") + " " + pct.ToString("F0") + "%", Foreground = B(healthColor),
                 FontSize = 12.0, FontWeight = FontWeights.Bold
             });
-            double freePct = drv.TotalSize > 0 ? (double)free * 100.0 / drv.TotalSize : 0;
+            double freePct = drv.TotalSize > 0 ? free * 100.0 / drv.TotalSize : 0;
             var freeLabel = new TextBlock
             {
                 Text = T("Free", "เหลือ") + " " + freePct.ToString("F0") + "%", Foreground = TxSub(),

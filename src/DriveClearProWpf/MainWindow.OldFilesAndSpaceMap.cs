@@ -194,23 +194,20 @@ namespace DriveClearProWpf
                 }
                 catch { }
 
-                List<StorageItem> rowsC = rows;
-                long wastedC = wasted;
-                int groupsC = groups;
                 Dispatcher.BeginInvoke((Action)(() =>
                 {
                     items.Clear();
-                    foreach (var it in rowsC) items.Add(it);
+                    foreach (var it in rows) items.Add(it);
 
                     SetBusy(false, "");
-                    string summary = groupsC == 0
+                    string summary = groups == 0
                         ? T("No duplicates found.", "ไม่พบไฟล์ซ้ำ")
-                        : T("Duplicate groups: ", "กลุ่มไฟล์ซ้ำ: ") + groupsC + T(" · space wasted ", " · เสียพื้นที่ไปเปล่าๆ ") + AtlasApp.FmtBytes(wastedC);
+                        : T("Duplicate groups: ", "กลุ่มไฟล์ซ้ำ: ") + groups + T(" · space wasted ", " · เสียพื้นที่ไปเปล่าๆ ") + AtlasApp.FmtBytes(wasted);
                     if (resultSummaryTb != null) resultSummaryTb.Text = summary;
                     SetTopStatus(summary, true);
                     SetBottomStatus(summary);
                     UpdateSummary();
-                    try { AtlasAI.Remember("lastDupScan", groupsC + T(" groups", " กลุ่ม") + " · " + AtlasApp.FmtBytes(wastedC)); AtlasAI.Remember("lastDupScanAt", DateTime.Now.ToString("yyyy-MM-dd HH:mm")); } catch { }
+                    try { AtlasAI.Remember("lastDupScan", groups + T(" groups", " กลุ่ม") + " · " + AtlasApp.FmtBytes(wasted)); AtlasAI.Remember("lastDupScanAt", DateTime.Now.ToString("yyyy-MM-dd HH:mm")); } catch { }
                 }));
             });
             th.IsBackground = true;
@@ -246,9 +243,7 @@ namespace DriveClearProWpf
                 s.Verdict = keep ? T("Keep this one", "เก็บตัวนี้ไว้")
                           : (verified ? T("Duplicate — can go", "ตัวซ้ำ ลบได้") : T("Likely duplicate", "น่าจะซ้ำ ตรวจก่อน"));
 
-                var vb = new SolidColorBrush((Color)ColorConverter.ConvertFromString(keep ? "#38bdf8" : (verified ? "#22c55e" : "#f59e0b")));
-                vb.Freeze();
-                s.VerdictBrush = vb;
+                s.VerdictBrush = B(keep ? "#38bdf8" : (verified ? "#22c55e" : "#f59e0b"));
                 s.What = T("Group ", "กลุ่มที่ ") + groupNo + " · " + ordered.Count + T(" identical files", " ไฟล์เหมือนกัน") + " · "
                        + (keep ? T("oldest copy, kept as the original", "ตัวเก่าสุด ถือเป็นต้นฉบับ")
                        : (verified ? T("byte-for-byte identical to the original", "เนื้อไฟล์ตรงกับต้นฉบับทุกไบต์")
@@ -512,14 +507,7 @@ namespace DriveClearProWpf
                         }
                     }
 
-                    string rootC = root;
-                    long usedC = inUse;
-                    long totalC = total;
-                    long bytesC = walked;
-                    long filesC = files;
-                    int deniedC = denied;
-                    List<HiddenSpot> spotsC = spots;
-                    Dispatcher.BeginInvoke((Action)(() => AddSpaceCard(rootC, totalC, usedC, bytesC, filesC, deniedC, spotsC)));
+                    Dispatcher.BeginInvoke((Action)(() => AddSpaceCard(root, total, inUse, walked, files, denied, spots)));
                 }
 
                 Dispatcher.BeginInvoke((Action)(() =>

@@ -260,31 +260,29 @@ namespace DriveClearProWpf
             {
                 foreach (var t in targets)
                 {
-                    var tc = t;
                     var paths = new List<string>();
                     long total = 0;
                     try
                     {
-                        foreach (var raw in tc.Paths)
+                        foreach (var raw in t.Paths)
                         {
                             foreach (var resolved in ClearKnowledge.ResolvePaths(raw))
                             {
                                 paths.Add(resolved);
-                                if (tc.Id != "winsxs" && tc.Id != "restore-points" && tc.Id != "recycle-bin")
+                                if (t.Id != "winsxs" && t.Id != "restore-points" && t.Id != "recycle-bin")
                                     total += ClearKnowledge.MeasureSize(resolved);
                             }
                         }
-                        if (tc.Id == "recycle-bin") total = RecycleBinBytes();
+                        if (t.Id == "recycle-bin") total = RecycleBinBytes();
                     }
                     catch { }
                     if (paths.Count == 0) continue;
-                    if (total <= 0 && tc.Level != 3) continue;
+                    if (total <= 0 && t.Level != 3) continue;
 
-                    var pathsC = paths; var totalC = total;
                     Dispatcher.BeginInvoke(new Action(delegate {
                         if (_deepProgressTb != null)
-                            _deepProgressTb.Text = T("Checking: ", "กำลังตรวจ: ") + (_lang == "TH" ? tc.TitleTh : tc.TitleEn);
-                        AddDeepRow(tc, pathsC, totalC, tc.Level == 0);   // green preselects
+                            _deepProgressTb.Text = T("Checking: ", "กำลังตรวจ: ") + (_lang == "TH" ? t.TitleTh : t.TitleEn);
+                        AddDeepRow(t, paths, total, t.Level == 0);   // green preselects
                         UpdateDeepSummary();
                     }));
                 }

@@ -13,8 +13,7 @@ public partial class MainWindow
 {
     Border BuildDriveRow(DriveInfo drv)
     {
-        var total = (double)drv.TotalSize;
-        double used = drv.TotalSize > 0 ? (double)(drv.TotalSize - drv.AvailableFreeSpace) * 100.0 / total : 0;
+        double used = drv.TotalSize > 0 ? (drv.TotalSize - drv.AvailableFreeSpace) * 100.0 / drv.TotalSize : 0;
         string barColor = used < 70 ? "#22c55e" : used < 86 ? "#f59e0b" : used < 95 ? "#f97316" : "#ef4444";
         string status = used < 70 ? T("Healthy", "\u0e1b\u0e01\u0e15\u0e34") : used < 86 ? T("Warning", "\u0e40\u0e15\u0e37\u0e2d\u0e19") : used < 95 ? T("Nearly full", "\u0e43\u0e01\u0e25\u0e49\u0e40\u0e15\u0e47\u0e21") : T("Critical", "\u0e27\u0e34\u0e01\u0e24\u0e15");
 
@@ -282,7 +281,7 @@ public partial class MainWindow
         _oldPathBox = DTxt(DefaultOldScanRoot(), 240);
         filterRow.Children.Add(_oldPathBox);
         var btnBrowse = RoundedBtn(T("Browse", "\u0e40\u0e25\u0e37\u0e2d\u0e01"), "#1e3a5f", "#f1f5f9");
-        btnBrowse.Height = 26 + 2;
+        btnBrowse.Height = 28;
         btnBrowse.Click += (_, _) =>
         {
             var dlg = new System.Windows.Forms.FolderBrowserDialog();

@@ -357,22 +357,18 @@ namespace DriveClearProWpf
                     catch { failed++; }
                 }
 
-                int movedC = moved, failedC = failed;
-                long freedC = freed;
-                List<StorageItem> doneC = done;
-
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    foreach (StorageItem it in doneC) items.Remove(it);
+                    foreach (StorageItem it in done) items.Remove(it);
                     SetBusy(false, "");
                     UpdateSummary();
-                    string sum = T("Moved ", "ย้ายแล้ว ") + movedC + T(" file(s)", " ไฟล์") + " · " + T("freed on C: ", "คืนพื้นที่ ") + FmtBytes(freedC) +
-                                 (failedC > 0 ? T(" · failed ", " · ไม่สำเร็จ ") + failedC : "");
+                    string sum = T("Moved ", "ย้ายแล้ว ") + moved + T(" file(s)", " ไฟล์") + " · " + T("freed on C: ", "คืนพื้นที่ ") + FmtBytes(freed) +
+                                 (failed > 0 ? T(" · failed ", " · ไม่สำเร็จ ") + failed : "");
                     if (resultSummaryTb != null) resultSummaryTb.Text = sum;
                     SetTopStatus(sum, true);
                     SetBottomStatus(sum);
                     _dashCache = null;
-                    try { AtlasAI.Remember("lastMove", movedC + T(" files"," ไฟล์") + " · " + FmtBytes(freedC)); AtlasAI.Remember("lastMoveAt", DateTime.Now.ToString("yyyy-MM-dd HH:mm")); } catch {}
+                    try { AtlasAI.Remember("lastMove", moved + T(" files"," ไฟล์") + " · " + FmtBytes(freed)); AtlasAI.Remember("lastMoveAt", DateTime.Now.ToString("yyyy-MM-dd HH:mm")); } catch {}
                     MessageBox.Show(sum + "\n\n" +
                                     T("Destination: ", "ปลายทาง: ") + suggested + "\n" +
                                     T("A record of every move is kept in: ", "บันทึกรายการย้ายทั้งหมดอยู่ที่: ") + MoveLogPath(), "ATLAS Clear™");
