@@ -89,6 +89,8 @@ namespace DriveClearProWpf
             "RenreTor", "Atlas");
         private static string _appId = "atlas";
         private static string _licKey = "";
+        // set when this thread's last Load could not read the file: Save then leaves the file as it is
+        [ThreadStatic] private static bool _unreadable;
 
         private static void EnsureDir()
         {
@@ -101,16 +103,18 @@ namespace DriveClearProWpf
         {
             try
             {
+                _unreadable = false;
                 if (!File.Exists(MemFile)) return new Dictionary<string, string>();
                 string json = File.ReadAllText(MemFile, Encoding.UTF8);
                 return new System.Web.Script.Serialization.JavaScriptSerializer()
                     .Deserialize<Dictionary<string, string>>(json) ?? new Dictionary<string, string>();
             }
-            catch { return new Dictionary<string, string>(); }
+            catch { _unreadable = true; return new Dictionary<string, string>(); }
         }
 
         private static void Save(Dictionary<string, string> mem)
         {
+            if (_unreadable) return;
             try
             {
                 EnsureDir();

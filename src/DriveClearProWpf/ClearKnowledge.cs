@@ -468,7 +468,7 @@ namespace DriveClearProWpf
                     thai ? "ไม่มีผลกับงานของคุณ" : "No impact on your work",
                     thai ? "ลบได้เลย" : "Safe to delete", true);
 
-            if (pl.Contains("\\logs") || ext == ".log" || ext == ".etl" || ext == ".evtx")
+            if (pl.Contains("\\logs\\") || pl.EndsWith("\\logs") || ext == ".log" || ext == ".etl" || ext == ".evtx")
                 return V(0, thai ? "ไฟล์บันทึกการทำงาน (Log)" : "Log file",
                     thai ? "บันทึกว่าโปรแกรมทำอะไรไปบ้าง ใช้ตอนไล่ปัญหา" : "Records of what an app did, used for troubleshooting",
                     thai ? "ไม่กระทบการใช้งาน แต่ถ้ากำลังแก้ปัญหาอยู่ควรเก็บไว้ก่อน" : "No impact unless you are debugging",

@@ -174,7 +174,7 @@ namespace DriveClearProWpf
             catch { }
         }
 
-        private void SaveSchedule()
+        private bool SaveSchedule()
         {
             try
             {
@@ -185,8 +185,9 @@ namespace DriveClearProWpf
                 d["intervalDays"] = _schedIntervalDays;
                 d["lastRun"] = _schedLastRun;
                 File.WriteAllText(SchedulePath, ser.Serialize(d), Encoding.UTF8);
+                return true;
             }
-            catch { }
+            catch { return false; }
         }
 
         private void CheckAutoScanDue()
@@ -207,7 +208,8 @@ namespace DriveClearProWpf
 
         private void SaveScheduleChoice(bool enabled, int days, TextBlock statusTb)
         {
-            _schedEnabled = enabled; _schedIntervalDays = days; SaveSchedule();
+            _schedEnabled = enabled; _schedIntervalDays = days;
+            if (!SaveSchedule()) { MessageBox.Show(T("Could not save the Auto Scan settings.", "บันทึกการตั้งค่าสแกนอัตโนมัติไม่สำเร็จ"), "ATLAS Clear™"); return; }
             if (statusTb != null) statusTb.Text = T("Saved", "บันทึกแล้ว") + " ✓";
         }
 

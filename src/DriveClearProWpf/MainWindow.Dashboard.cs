@@ -61,8 +61,8 @@ namespace DriveClearProWpf
             Grid gaugeHost = new Grid { Width = 128, Height = 128 };
             gaugeHost.Children.Add(new System.Windows.Shapes.Ellipse { Stroke = B("#0d2236"), StrokeThickness = 12 });
             System.Windows.Shapes.Ellipse gaugeArc = new System.Windows.Shapes.Ellipse { Stroke = B(healthColor), StrokeThickness = 12, RenderTransformOrigin = new Point(0.5, 0.5), RenderTransform = new System.Windows.Media.RotateTransform(-90) };
-            double halfCircumference = Math.PI * 64;
-            double arcLen = (usedPct / 100.0) * halfCircumference;
+            double circumference = Math.PI * (128 - 12);
+            double arcLen = (usedPct / 100.0) * circumference;
             double dash = arcLen / 12.0;
             gaugeArc.StrokeDashArray = new DoubleCollection { dash, 999 };
             gaugeHost.Children.Add(gaugeArc);

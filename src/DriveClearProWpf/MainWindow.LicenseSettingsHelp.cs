@@ -53,8 +53,6 @@ namespace DriveClearProWpf
             midGrid.Children.Add(copyBtn);
             licStack.Children.Add(midGrid);
 
-            licStack.Children.Add(new TextBlock { Text = AtlasApp.T("ATLAS License Key  (starts with ATLAS-)", "ATLAS License Key  (ขึ้นต้นด้วย ATLAS-)"), Foreground = AtlasApp.B("#64748b"), FontSize = 11, Margin = new Thickness(0, 16, 0, 6) });
-
             if (isPro)
             {
                 var confirmBox = new Border { Background = AtlasApp.B("#052e16"), BorderBrush = AtlasApp.B("#16a34a"),

@@ -48,14 +48,14 @@ namespace DriveClearProWpf
             return p;
         }
 
-        // Total bytes currently held by the Recycle Bin; 0 when unavailable.
+        // Total bytes currently held by the Recycle Bins of all drives; 0 when unavailable.
         static long RecycleBinBytes()
         {
             try
             {
                 var info = new SHQUERYRBINFO();
                 info.cbSize = Marshal.SizeOf(typeof(SHQUERYRBINFO));
-                if (SHQueryRecycleBin("C:\\", ref info) == 0)
+                if (SHQueryRecycleBin(null, ref info) == 0)
                     return info.i64Size;
             }
             catch { }
@@ -433,7 +433,7 @@ namespace DriveClearProWpf
 
             if (t.Id == "recycle-bin")
             {
-                try { SHEmptyRecycleBin(IntPtr.Zero, null, 7); } catch { }
+                try { if (SHEmptyRecycleBin(IntPtr.Zero, null, 7) != 0) return 0; } catch { return 0; }
                 return freed;
             }
 

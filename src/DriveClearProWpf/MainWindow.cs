@@ -348,7 +348,8 @@ namespace DriveClearProWpf
                         }
                         // Safe to remove the original now
                         try { File.SetAttributes(it.Path, FileAttributes.Normal); } catch { }
-                        File.Delete(it.Path);
+                        try { File.Delete(it.Path); }
+                        catch { try { File.Delete(target); } catch { } throw; }
                         AppendMoveLog(it.Path, target, it.SizeBytes);
                         freed += it.SizeBytes;
                         moved++;

@@ -55,6 +55,23 @@ namespace DriveClearPro.Tests
         }
 
         [Fact]
+        public void RememberLeavesAMemoryFileItCannotReadAsItIs()
+        {
+            AtlasAI.Initialize("unreadable");
+            string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "RenreTor", "Atlas", "memory.json");
+            string saved = File.ReadAllText(file);
+            const string cutOff = "{\"other.lastScan\":\"2026-12-01\",\"other.la";
+            File.WriteAllText(file, cutOff);
+            try
+            {
+                AtlasAI.Remember("lastScan", "2026-12-02 09:00");
+
+                Assert.Equal(cutOff, File.ReadAllText(file));
+            }
+            finally { File.WriteAllText(file, saved); }
+        }
+
+        [Fact]
         public void LogEventCutsItsDetailAt80Characters()
         {
             AtlasAI.Initialize("events");

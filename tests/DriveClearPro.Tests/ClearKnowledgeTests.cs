@@ -44,6 +44,11 @@ namespace DriveClearPro.Tests
             Assert.Equal("Temporary file", temp.Title);
             Assert.Equal("Application cache", cache.Title);
             Assert.Equal("ไฟล์บันทึกการทำงาน (Log)", log.Title);
+
+            // A document whose name only begins with "logs" is not a log.
+            var sheet = ClearKnowledge.Explain("/D:\\Work\\logsheet.xlsx", false);
+            Assert.Equal(1, sheet.Level);
+            Assert.Equal("Your document", sheet.Title);
         }
 
         [Fact]
